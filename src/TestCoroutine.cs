@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.UI;
 using Boxit;
 using DalreLor.MyCiv;
-using DalreLor.Shared.Threads;
 
 /// <summary>
 /// Scratch script for linking a Boxit cloud-storage client and for nested coroutine timing.

@@ -1211,7 +1211,7 @@ namespace DalreLor.Shared.Camera
                         if (!HexWorld.instance.isEndOfTurn)
                         {
                             DalreLor.Shared.Game.City city = Global.userPlayer.cities[0];
-                            if (city.constructType == ConstructionTypeEnum.Building)
+                            if (city.constructType != ConstructTypeEnum.Unit)
                             {
                                 if (currentTutorialStep.buildingToConstruct != BuildingTypeEnum.None)
                                 {

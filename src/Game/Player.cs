@@ -1,4 +1,6 @@
 using UnityEngine;
+using System;
+using Random = UnityEngine.Random;
 using System.Collections.Generic;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Hex.Pathfinding;

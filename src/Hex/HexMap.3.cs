@@ -4,11 +4,8 @@ using System.Diagnostics;
 using UnityEngine;
 using UnityEngine.UI;
 using DalreLor.MyCiv;
-using DalreLor.FantasyCiv;
-using DalreLor.MyCiv.Generator;
 using DalreLor.Shared.Hex.Generator;
 using DalreLor.Shared.Utils;
-using DalreLor.Shared.Utils.LinqExtensions;
 
 
 

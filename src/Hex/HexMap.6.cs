@@ -495,9 +495,9 @@ namespace DalreLor.Shared.Hex
                     }
                 }
             }
-            else if (world.worldParam.worldClimat == HexWorldParam.WorldClimatEnum.Cold)
+            else if (world.worldParam.worldClimat == HexWorldParam.WorldClimatEnum.Barren)
             {
-                // Cold raises the moisture needed for wet biomes. Low land needs more than 0.6 to
+                // Barren raises the moisture needed for wet biomes. Low land needs more than 0.6 to
                 // avoid Desert and more than 0.9 for Forest or Jungle, where Normal needs 0.04 and
                 // 0.64.
                 if (p.ocean)
@@ -669,7 +669,7 @@ namespace DalreLor.Shared.Hex
             }
             else
             {
-                // Any climate other than Normal, Cold and Wet uses the same thresholds as Normal.
+                // Any climate other than Normal, Barren and Wet uses the same thresholds as Normal.
                 if (p.ocean)
                 { 
                     return BiomeEnum.Ocean;

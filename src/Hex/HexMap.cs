@@ -122,7 +122,6 @@ namespace DalreLor.Shared.Hex
 		private double _perlinXOffset;
 		private double _perlinYOffset;
 		public HexMapSizeEnum _mapSize;
-		private delegate bool InsideDelegate(double x, double y);
 		private InsideDelegate IsInside;
 
 		public bool _randomBiome;

@@ -218,7 +218,7 @@ namespace DalreLor.Shared.Hex {
 			}
 
 			// on va générer toutes les "oceans"
-			HexMap ocean = new HexMap(_tile_s, new Vector2(), new HexPoint(0, 0), this, 0, 0, HexMapShapeEnum.Square, 0, HexMapSizeEnum.Nothing, null);
+			HexMap ocean = new HexMap(_tile_s, new Vector2(), new HexPoint(0, 0), this, 0, 0, HexMapShapeEnum.Square, 0, HexMapSizeEnum.Nothing, null, false);
 			// Every tile no island filled becomes ocean. This must run after all islands are
 			// copied, or island tiles would be overwritten.
 			ocean.ptHexes = new HexData[_worldHexWidth, _worldHexHeight];
@@ -504,7 +504,7 @@ namespace DalreLor.Shared.Hex {
             MeshRenderer mr = _fogObj.GetComponent<MeshRenderer>();
             _fogFilter = _fogObj.GetComponent<MeshFilter>();
 
-            if (worldParam.fogOfWar == HexWorldParam.HexFogOfWarEnum.Simple) {
+            if (worldParam.fogOfWar == HexWorldParam.FogOfWarEnum.Simple) {
                 mr.sharedMaterial = new Material(simpleFogShader);
             } else {
                 mr.sharedMaterial = fogMaterial;
@@ -922,7 +922,7 @@ namespace DalreLor.Shared.Hex {
 
             // Simple fog uses black vertex colours and the other material uses white, so the
             // material decides how the fog is tinted.
-            if (worldParam.fogOfWar == HexWorldParam.HexFogOfWarEnum.Simple) {
+            if (worldParam.fogOfWar == HexWorldParam.FogOfWarEnum.Simple) {
                 for (int i = 0; i < meshVertices.Count; i++) {
                     meshColors.Add(new Color(0, 0, 0, 1));
                 }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UnityStandardAssets.ImageEffects;
 using UnityEngine.UI;
 using DalreLor.Shared.Hex.Pathfinding;
 using DalreLor.Shared.Hex.Generator;
@@ -460,7 +459,7 @@ namespace DalreLor.Shared.Hex
                             }
                             // The stored improvement type depends on whether the hex has a
                             // resource.
-                            if (unit.unitHexData.resourceType != RessourceTypeEnum.None)
+                            if (unit.unitHexData.resourceType != ResourceTypeEnum.None)
                             {
                                 unit.unitHexData.terrainImprovement = GetTerrainImprovementTypeWithResource(unit.improvement, unit.unitHexData.resourceType);
                             }

@@ -439,7 +439,7 @@ namespace DalreLor.Shared.Hex
       {
         pts.Add(t.worldPosition);
       }
-      CityTerritoryHelper territoryHelper = city.unityCityObject.GetComponentInChildren<CityTerritoryHelper>();
+      HexZoneHelper territoryHelper = city.unityCityObject.GetComponentInChildren<HexZoneHelper>();
       List<Vector3> pos = _hexGrid.GetTerritoryForRageSpline(pts);
       territoryHelper.SetPoints(pos);
     }
@@ -602,7 +602,7 @@ namespace DalreLor.Shared.Hex
       Color cityCol = playerCity.owner.color;
       uiHelper.SetColor(cityCol);
 
-      CityTerritoryHelper territoryHelper = cityGameObject.GetComponentInChildren<CityTerritoryHelper>();
+      HexZoneHelper territoryHelper = cityGameObject.GetComponentInChildren<HexZoneHelper>();
       Vector3 position = this.HexToPixel3(playerCity.position.x, playerCity.position.y);
       cityGameObject.transform.position = position;
       territoryHelper.SetPosition(position);
@@ -683,7 +683,7 @@ namespace DalreLor.Shared.Hex
       Color cityCol = owner.color;
       uiHelper.SetColor(cityCol);
 
-      CityTerritoryHelper territoryHelper = cityGameObject.GetComponentInChildren<CityTerritoryHelper>();
+      HexZoneHelper territoryHelper = cityGameObject.GetComponentInChildren<HexZoneHelper>();
       cityGameObject.transform.position = place;
       territoryHelper.SetPosition(place);
       cityCol.a = .7f;

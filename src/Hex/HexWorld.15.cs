@@ -286,7 +286,7 @@ namespace DalreLor.Shared.Hex
 		/// Creates a new unit, registers it with its origin city, player and hex, and builds its
 		/// scene objects. For the user's own units, it also reveals the tiles around it.
 		/// </summary>
-		public Unit PlaceUnit(UnitTypeEnum type, HexPoint pt, Player player, City origin) {
+		public Unit PlaceUnit(UnitTypeEnum type, HexPoint pt, Player player, City origin = null) {
 			UnitType ut = GetUnitType(type);
 			Unit newUnit = new Unit(ut.name, player, pt, ut, origin);
 			if (origin != null) {

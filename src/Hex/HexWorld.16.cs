@@ -17,7 +17,7 @@ namespace DalreLor.Shared.Hex
         {
             if (hit == null)
             {
-                Ray ray = Camera.main.ScreenPointToRay (new Vector3 (x, y, 0));
+                Ray ray = UnityEngine.Camera.main.ScreenPointToRay (new Vector3 (x, y, 0));
                 RaycastHit hitt;
                 if (Physics.Raycast (ray, out hitt))
                 {

@@ -8,7 +8,6 @@ using DalreLor.Shared.UI;
 using System.Text;
 using System.IO;
 using System;
-using DalreLor.Shared.Utils.Unity;
 using DalreLor.Shared.Hex.Generator;
 
 namespace DalreLor.Shared.Hex

@@ -2,8 +2,6 @@ using System;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
-using DalreLor.Shared.GameMap;
-using DalreLor.Shared.Names;
 using DalreLor.Shared.Sound;
 using DalreLor.Shared.UI;
 using System.Collections.Generic;

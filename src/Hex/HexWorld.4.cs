@@ -9,7 +9,6 @@ using System.Xml.Schema;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex.Generator;
 using DalreLor.Shared.Hex;
-using DalreLor.Shared.Tools;
 using DalreLor.Shared.Hex.Pathfinding;
 using DalreLor.MyCiv;
 using DalreLor.Shared.UI;
@@ -579,7 +578,7 @@ namespace DalreLor.Shared.Hex
 			Color color = player.color;
 			city.unityCityObject.GetComponentInChildren<CityUIHelper> ().SetColor (color);
 			color.a = 0.7f;
-			city.unityCityObject.GetComponentInChildren<CityTerritoryHelper> ().SetOutlineColor (color);
+			city.unityCityObject.GetComponentInChildren<HexZoneHelper> ().SetOutlineColor (color);
 			// The old owner loses the city's gold and research income before the per-turn values
 			// are reset to zero below.
 			city.owner.cities.Remove (city);	// remove city from current owner

@@ -11,7 +11,6 @@ using DalreLor.Shared.Hex.Pathfinding;
 using DalreLor.Shared.Hex.Generator;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.UI;
-using Boxit.GameData;
 
 namespace DalreLor.Shared.Hex
 {

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Utils;
-using DalreLor.Shared.Utils.Graph;
-using DalreLor.Shared.Utils.Perlin;
 using DalreLor.Shared.Hex.Generator;
 using DalreLor.Shared.Camera;
-using DalreLor.Shared.Hex.Data;
 using DalreLor.Shared.UI;
 using DalreLor.Shared.Game;
 namespace DalreLor.Shared.Hex

@@ -3,16 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Camera;
-using DalreLor.Shared.Photon;
 using DalreLor.Shared.UI;
 using DalreLor.Shared.Game;
-using DalreLor.Shared.Infrastructure;
-using DalreLor.Shared.Debug;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
-using DalreLor.Shared.Offline;
-using MyCivAPIClient.Model;
-using BoxItLib;
 
 namespace DalreLor.Shared.Hex
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DalreLor.MyCiv;
 using static DalreLor.MyCiv.Global;
-using DalreLor.Shared.Buildings;
-using DalreLor.Shared.Calendar;
 using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.UI;
@@ -12,29 +10,8 @@ using DalreLor.Shared.Utils;
 using DalreLor.Shared.Sound;
 using DalreLor.Shared.Anim;
 using UnityEngine.UI;
-using DalreLor.Shared.InstantEvents;
-using DalreLor.Shared.Resources;
-using DalreLor.Shared.PlayerActions;
-using DalreLor.Shared.Progress;
 using UnityEngine.SceneManagement;
-using DalreLor.Shared.Urban;
-using DalreLor.Shared.Diplomacy;
-using DalreLor.Shared.Combat;
-using DalreLor.Shared.Diplomacies;
-using DalreLor.Shared.Zones;
-using UnityEngine.SocialPlatforms;
-using DalreLor.Shared.Improvements;
-using DalreLor.Shared.Wonders;
-using DalreLor.Shared.Worldwide;
-using DalreLor.Shared.Notification;
-using DalreLor.Shared.Explosion;
-using DalreLor.Shared.Installations;
-using DalreLor.Shared.Weapons;
-using DalreLor.Shared.Civilizations;
-using DalreLor.Shared.Debugging;
-using DalreLor.Shared.OtherUnits;
 using UnityEngine.Events;
-using DalreLor.Shared.Players;
 
 namespace DalreLor.Shared.Hex
 {
@@ -892,7 +869,7 @@ namespace DalreLor.Shared.Hex
                 /// The current gameState is passed to the box before gameState is overwritten, so
                 /// the box can restore it when it closes. Keep this order.
                 /// </summary>
-                public void ShowInputBox(string message, bool withInputField, UIInputBoxHelper.InputBoxTypeEnum type, string inputBoxPlaceHolder)
+                public void ShowInputBox(string message, bool withInputField, UIInputBoxHelper.InputBoxTypeEnum type, string inputBoxPlaceHolder = "")
                 {
                     inputBoxHelper.Show(message, withInputField, type, inputBoxPlaceHolder, gameState);
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DalreLor.Shared.Util;
 using DalreLor.Shared.UI;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Game;

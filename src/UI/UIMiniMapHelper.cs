@@ -1,6 +1,5 @@
 using DalreLor.MyCiv;
 using DalreLor.Shared.Camera;
-using DalreLor.Shared.Debug;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Hex.Generator;

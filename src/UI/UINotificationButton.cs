@@ -17,7 +17,7 @@ namespace DalreLor.Shared.UI
         public City city = null;
         public Player fromPlayer = null;
         public Player toPlayer = null;
-        public HexPoint position = null;
+        public HexPoint position;
 
         public void GoAndDelete()
         {

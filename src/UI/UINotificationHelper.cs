@@ -11,7 +11,7 @@ namespace DalreLor.Shared.UI
         /// <summary>
         /// Creates a button from the notification type's prefab and adds it to the grid.
         /// </summary>
-        public UINotificationButton AddNotification(NotificationType notification, Unit unit, City city, Player fromPlayer, Player toPlayer)
+        public UINotificationButton AddNotification(NotificationType notification, Unit unit, City city = null, Player fromPlayer = null, Player toPlayer = null)
         {
             GameObject newNotification = Instantiate(notification.button);
             // false keeps the prefab's local layout instead of its world position.

@@ -1,5 +1,4 @@
 using DalreLor.MyCiv;
-using DalreLor.Shared.Data;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DalreLor.MyCiv;
-using DalreLor.Shared.Data;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
 

@@ -8,19 +8,16 @@ using System.Globalization;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Game;
-using DalreLor.Shared.Animation;
 using DalreLor.Shared.Camera;
 using DalreLor.Shared.UI;
 using DalreLor.Shared.Utils;
 using UnityEngine.SceneManagement;
 using System.Net;
-using MyCivLib;
 using System.Linq.Expressions;
 using System.Security.Cryptography;
 using System.Collections.Concurrent;
 using System.Threading;
 using LitJson;
-using DalreLor.Shared.Threads;
 
 using UnityEngine.Advertisements;
 

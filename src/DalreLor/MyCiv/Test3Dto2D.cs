@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DalreLor.Shared.Hex;
-using DalreLor.Shared.Animation;
-using DG.Tweening;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Utils;
 
@@ -22,7 +20,7 @@ namespace DalreLor.MyCiv
             gameObject.SetActive(true);
            
 
-            Rect objRect = DalreLor.Shared.Utils.Utils.GetScreenRect(objTarget);
+            Rect objRect = GetScreenRect(objTarget);
             // Center of objTarget in screen pixels; with a null camera this matches an overlay
             // canvas.
             Vector2 position = new Vector2(objRect.x + objRect.width / 2, objRect.y + objRect.height/2);

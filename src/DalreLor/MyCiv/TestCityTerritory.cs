@@ -26,14 +26,14 @@ namespace DalreLor.MyCiv
 
     /// <summary>
     /// Loads hex coordinates from TestTerritory.txt and feeds the outline they form to a
-    /// CityTerritoryHelper.
+    /// HexZoneHelper.
     /// </summary>
     public class TestCityTerritory : MonoBehaviour
     {
         HexGrid _hexGrid;
         
         public List<iVector2D> pts;
-        public CityTerritoryHelper helper;
+        public HexZoneHelper helper;
 
         // Use this for initialization
         void Start()

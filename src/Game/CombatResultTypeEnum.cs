@@ -1,0 +1,14 @@
+namespace DalreLor.Shared.Game
+{
+	/// <summary>
+	/// The outcome of a combat.
+	/// </summary>
+	public enum CombatResultTypeEnum
+	{
+		None,
+		AttackerWins,
+		DefenderWins,
+		BothDestroyed,
+		CityCaptured
+	}
+}

@@ -1,0 +1,15 @@
+namespace DalreLor.Shared.Game
+{
+	/// <summary>
+	/// The effect shown where a weapon or an attack hits.
+	/// </summary>
+	public enum ExplosionTypeEnum
+	{
+		None,
+		Small,
+		Medium,
+		Big,
+		Fire,
+		Nuclear
+	}
+}

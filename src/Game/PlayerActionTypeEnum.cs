@@ -1,0 +1,14 @@
+namespace DalreLor.Shared.Game
+{
+	/// <summary>
+	/// An action a player takes toward another.
+	/// </summary>
+	public enum PlayerActionTypeEnum
+	{
+		None,
+		DeclareWar,
+		ProposePeace,
+		ProposeAlliance,
+		Trade
+	}
+}

@@ -1,0 +1,17 @@
+namespace DalreLor.Shared.Game
+{
+	/// <summary>
+	/// How a unit fights; None (the default) matches no ability bonus.
+	/// </summary>
+	public enum UnitCombatTypeEnum
+	{
+		None,
+		Civilian,
+		Melee,
+		Ranged,
+		Mounted,
+		Siege,
+		Fighter,
+		Bomb
+	}
+}

@@ -1,0 +1,74 @@
+// Stand-in for UnityEngine physics (Physics, RaycastHit, Rigidbody, Collision, ForceMode): rays hit the ground plane y = 0, bodies fall under gravity.
+using System;
+
+namespace UnityEngine
+{
+	public enum ForceMode
+	{
+		Force = 0,
+		Acceleration = 5,
+		Impulse = 1,
+		VelocityChange = 2
+	}
+
+	/// <summary>Where a ray met the ground.</summary>
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+		public float distance { get; set; }
+	}
+
+	/// <summary>Contact information passed to collision messages.</summary>
+	public class Collision
+	{
+	}
+
+	public static class Physics
+	{
+		/// <summary>The acceleration applied to rigidbodies.</summary>
+		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+		{
+			return Raycast(ray, out hitInfo, float.PositiveInfinity);
+		}
+
+		/// <summary>Intersects the ray with the ground plane y = 0 when it goes down toward it within maxDistance.</summary>
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			hitInfo = new RaycastHit();
+			Vector3 o = ray.origin, d = ray.direction;
+			if (d.y >= 0 || o.y < 0)
+				return false;
+			float t = -o.y / d.y;
+			if (t > maxDistance)
+				return false;
+			hitInfo.point = new Vector3(o.x + d.x * t, 0, o.z + d.z * t);
+			hitInfo.distance = t;
+			return true;
+		}
+	}
+
+	public class Rigidbody : Component
+	{
+		public Vector3 velocity { get; set; }
+
+		public bool useGravity { get; set; } = true;
+
+		/// <summary>Changes the velocity by a force as the mode says (the body's mass is 1).</summary>
+		public void AddForce(Vector3 force, ForceMode mode)
+		{
+			float dt = Time.deltaTime;
+			float k = mode == ForceMode.Force || mode == ForceMode.Acceleration ? dt : 1;
+			velocity = velocity + force * k;
+		}
+
+		/// <summary>One frame of motion.</summary>
+		internal void Step(float dt)
+		{
+			if (useGravity)
+				velocity = velocity + Physics.gravity * dt;
+			transform.position = transform.position + velocity * dt;
+		}
+	}
+}

@@ -1,0 +1,57 @@
+// Stand-in for Unity's Animator, legacy Animation and AnimationClip: nothing is animated; they keep their state (parameters, what plays).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	/// <summary>An animation asset, known by name.</summary>
+	public sealed class AnimationClip : Object
+	{
+		/// <summary>Length in seconds.</summary>
+		public float length { get; set; }
+	}
+
+	/// <summary>Drives an animation state machine through named parameters.</summary>
+	public class Animator : Behaviour
+	{
+		/// <summary>Ids of the bool parameters that are true (a list, so Instantiate copies it).</summary>
+		List<int> trueBools = new List<int>();
+
+		/// <summary>The parameter id of a name (its CRC-32).</summary>
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name))
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++)
+					crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+			}
+			return (int)~crc;
+		}
+
+		public void SetBool(int id, bool value)
+		{
+			trueBools.Remove(id);
+			if (value)
+				trueBools.Add(id);
+		}
+
+		public bool GetBool(int id) { return trueBools.Contains(id); }
+	}
+
+	/// <summary>Legacy animation player: Play runs the named animation until the frame ends, as no clip data is kept.</summary>
+	public class Animation : Behaviour
+	{
+		float _until = float.NegativeInfinity;
+
+		/// <summary>True from Play until the next frame.</summary>
+		public bool isPlaying { get { return Time.time < _until; } }
+
+		/// <summary>Plays the named animation; it ends with the current frame.</summary>
+		public bool Play(string animation)
+		{
+			_until = Time.time + Time.deltaTime * 0.5f;
+			return true;
+		}
+	}
+}
