@@ -82,6 +82,8 @@ namespace UnityEngine
 			Type t = v.GetType();
 			if (depth > 10 || t.IsValueType || v is string || v is Delegate)
 				return v;
+			if (v is Events.UnityEventBase)
+				return Activator.CreateInstance(t, true); // listeners added at run time are not copied
 			if (v is Array a && t.GetArrayRank() == 1)
 			{
 				Array na = Array.CreateInstance(t.GetElementType(), a.Length);
