@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -65,7 +66,12 @@ namespace UnityPlayer
 						Type type = FindType(args[2]);
 						if (type == null || !typeof(Component).IsAssignableFrom(type))
 							return "error: no component type " + args[2];
-						new GameObject(args[1]).AddComponent(type);
+						// As Add Component in the editor: onto the object of that name (a new one if none), the serializer's defaults in place before Awake.
+						GameObject owner = FindObject(args[1]) ?? new GameObject(args[1]);
+						bool active = owner.activeSelf;
+						owner.SetActive(false);
+						Defaults(owner.AddComponent(type));
+						owner.SetActive(active);
 						return "ok";
 					case "quit":
 						return "bye";
@@ -77,8 +83,25 @@ namespace UnityPlayer
 			{
 				if (e is TargetInvocationException && e.InnerException != null)
 					e = e.InnerException;
-				string at = e.StackTrace?.Split('\n').FirstOrDefault()?.Trim();
+				// The first frame in the game's scripts tells where a command went wrong.
+				string[] frames = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).ToArray();
+				string at = frames.FirstOrDefault(l => l.Contains("/src/")) ?? frames.FirstOrDefault(l => !l.StartsWith("at System."));
 				return "error: " + e.GetType().Name + ": " + e.Message + (at != null ? " " + at : "");
+			}
+		}
+
+		/// <summary>What the editor's serializer gives a new component: empty lists and arrays, new [Serializable] data; references stay None.</summary>
+		static void Defaults(Component c)
+		{
+			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+			{
+				Type t = f.FieldType;
+				if (f.GetValue(c) != null || f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || typeof(UnityEngine.Object).IsAssignableFrom(t))
+					continue;
+				if (t.IsArray)
+					f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+				else if ((t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || (t.IsClass && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false)))
+					f.SetValue(c, Activator.CreateInstance(t, true));
 			}
 		}
 
@@ -238,7 +261,7 @@ namespace UnityPlayer
 			return float.Parse(text, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>Converts a command argument to a parameter or member type: numbers, text, booleans, enums by name, vectors "x,y[,z]", objects by name.</summary>
+		/// <summary>Converts a command argument to a parameter or member type: numbers, text, booleans, enums by name, vectors "x,y[,z]", objects by name, lists and data as json.</summary>
 		static object Convert(string text, Type type)
 		{
 			if (type == typeof(string))
@@ -252,6 +275,8 @@ namespace UnityPlayer
 				float[] v = text.Split(',').Select(Number).ToArray();
 				return type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
 			}
+			if ((text.StartsWith("[") || text.StartsWith("{")) && !typeof(UnityEngine.Object).IsAssignableFrom(type))
+				return JsonSerializer.Deserialize(text, type, new JsonSerializerOptions { IncludeFields = true });
 			if (type == typeof(GameObject))
 				return FindObject(text) ?? throw new ArgumentException("no object " + text);
 			if (typeof(Component).IsAssignableFrom(type))

@@ -1,5 +1,6 @@
 // Stands in for the Unity player's built scenes: the root objects of "MainMenu" and "World" and the components the code finds on them.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,16 +26,54 @@ namespace UnityPlayer
 			Engine.AddScene("World", BuildWorld);
 		}
 
-		/// <summary>The menu object (UIMainMenu with the BoxitClient and TranslationManager it uses), the sound manager, a camera and the input box.</summary>
+		/// <summary>The inspector's ranges of the settings sliders that SetSettings sets from the config.</summary>
+		static readonly Dictionary<string, Vector2> sliderRanges = new Dictionary<string, Vector2>
+		{
+			{ "sliderNbTrees", new Vector2(0, 5) }, { "sliderTessellation", new Vector2(1, 4) }, { "sliderBillboards", new Vector2(1, 4) },
+			{ "sliderFogOfWar", new Vector2(0, 2) }, { "sliderMusic", new Vector2(0, 1) }, { "sliderSound", new Vector2(0, 100) }
+		};
+
+		/// <summary>
+		/// The menu object (UIMainMenu with the BoxitClient and TranslationManager it uses), the sound manager, a camera, the input box,
+		/// and the canvas: the panels (the main one shown), the menu's texts (ChangeUILanguage translates the canvas' texts)
+		/// and the colour toggles, whose change calls SetPlayerColor, which tells them apart by name.
+		/// </summary>
 		static void BuildMainMenu()
 		{
 			new GameObject("Main Camera", typeof(Camera));
-			new GameObject("SoundManager", typeof(SoundManager));
+			// The menu music: the sound manager's source, which UIMainMenu.audioSource also plays.
+			new GameObject("SoundManager", typeof(SoundManager), typeof(AudioSource));
 			GameObject menu = new GameObject("MainMenu", typeof(UIMainMenu), typeof(BoxitClient), typeof(TranslationManager));
-			menu.GetComponent<UIMainMenu>().inputBox = InputBox();
+			UIMainMenu mainMenu = menu.GetComponent<UIMainMenu>();
+			mainMenu.inputBox = InputBox();
+			GameObject ui = mainMenu.uiObject = new GameObject("UI", typeof(RectTransform));
+			foreach (FieldInfo f in typeof(UIMainMenu).GetFields())
+				if (f.FieldType == typeof(Text))
+					f.SetValue(mainMenu, Child(ui, f.Name, typeof(Text)).GetComponent<Text>());
+				else if (sliderRanges.TryGetValue(f.Name, out Vector2 range))
+				{
+					Slider slider = Child(ui, f.Name, typeof(Slider)).GetComponent<Slider>();
+					slider.minValue = range.x;
+					slider.maxValue = range.y;
+					f.SetValue(mainMenu, f.FieldType == typeof(Slider) ? slider : (object)slider.gameObject);
+				}
+				else if (f.FieldType == typeof(GameObject) && f.Name.StartsWith("pan"))
+				{
+					GameObject panel = Child(ui, f.Name, typeof(RectTransform));
+					panel.SetActive(f.Name == "panMain");
+					f.SetValue(mainMenu, panel);
+				}
+			ToggleGroup colours = Child(ui, "Colours", typeof(ToggleGroup)).GetComponent<ToggleGroup>();
+			foreach (string colour in new[] { "Green", "Magenta", "Yellow", "Blue", "Gray", "Red", "Orange", "Cyan" })
+			{
+				Toggle toggle = Child(colours.gameObject, "toggleColor" + colour, typeof(Toggle)).GetComponent<Toggle>();
+				toggle.isOn = colour == "Green";
+				toggle.group = colours;
+				toggle.onValueChanged.AddListener(on => mainMenu.SetPlayerColor(toggle));
+			}
 		}
 
-		/// <summary>HexWorld with its TranslationManager, "WorldCamera" above the map looking down, the unit action panel and the input box.</summary>
+		/// <summary>HexWorld with its TranslationManager, "WorldCamera" above the map looking down, and the objects whose children the code finds by name or whose buttons the inspector wires: the unit action panel, the tooltip prefab and the input box.</summary>
 		static void BuildWorld()
 		{
 			GameObject cam = new GameObject("WorldCamera", typeof(Camera), typeof(CameraHelper), typeof(CameraTutorialHelper));
@@ -57,6 +96,15 @@ namespace UnityPlayer
 			ActionButton(panel, "Ok", hexWorld);
 			panel.SetActive(false);
 			hexWorld.unitActionPanel = panel;
+
+			// The tooltip prefab: its first child is the panel whose children HexTooltipHelper finds by name.
+			GameObject tooltip = new GameObject("HexTooltip", typeof(RectTransform), typeof(HexTooltipHelper));
+			GameObject tooltipPanel = Child(tooltip, "Panel", typeof(Image));
+			Child(tooltipPanel, "txtTerrain", typeof(Text));
+			Child(tooltipPanel, "txtFood", typeof(Text));
+			Child(tooltipPanel, "txtProduction", typeof(Text));
+			Child(tooltipPanel, "imgResource", typeof(Image));
+			hexWorld.hexTooltip = tooltip;
 
 			hexWorld.inputBoxHelper = InputBox();
 			hexWorld.inputBoxObject = hexWorld.inputBoxHelper.gameObject;

@@ -64,7 +64,6 @@ namespace DalreLor.MyCiv
             Vector3 local = new Vector3(0f, vertVelocity, horVelocity);
             Vector3 world = transform.TransformVector(local);
             rigidBody.velocity = world;
-            rigidBody.AddForce(targetTransform.position, ForceMode.Impulse);
         }
 
         void AcquireTarget()

@@ -505,10 +505,14 @@ namespace DalreLor.MyCiv
 
         public void ShowCreateParty()
         {
+            panCreateParty.SetActive(true);
+            panCreateJoinParty.SetActive(false);
         }
 
         public void ShowJoinParty()
         {
+            panJoinParty.SetActive(true);
+            panCreateJoinParty.SetActive(false);
         }
 
         private void ConnectToLanServer()

@@ -194,9 +194,10 @@ namespace UnityEngine
 				return;
 			foreach (Transform child in transform.children.ToList())
 				child.gameObject.DestroyNow();
+			// Detached first: a destroyed transform compares equal to null, and SetParent would take it for its new parent.
+			transform.SetParent(null, false);
 			foreach (Component c in components.ToList())
 				c.destroyed = true;
-			transform.SetParent(null, false);
 			destroyed = true;
 		}
 	}

@@ -1,16 +1,8 @@
-// Stand-in for UnityEngine physics (Physics, RaycastHit, Rigidbody, Collision, ForceMode): rays hit the ground plane y = 0, bodies fall under gravity.
+// Stand-in for UnityEngine physics (Physics, RaycastHit, Rigidbody, Collision): rays hit the ground plane y = 0, bodies fall under gravity.
 using System;
 
 namespace UnityEngine
 {
-	public enum ForceMode
-	{
-		Force = 0,
-		Acceleration = 5,
-		Impulse = 1,
-		VelocityChange = 2
-	}
-
 	/// <summary>Where a ray met the ground.</summary>
 	public struct RaycastHit
 	{
@@ -54,14 +46,6 @@ namespace UnityEngine
 		public Vector3 velocity { get; set; }
 
 		public bool useGravity { get; set; } = true;
-
-		/// <summary>Changes the velocity by a force as the mode says (the body's mass is 1).</summary>
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			float dt = Time.deltaTime;
-			float k = mode == ForceMode.Force || mode == ForceMode.Acceleration ? dt : 1;
-			velocity = velocity + force * k;
-		}
 
 		/// <summary>One frame of motion.</summary>
 		internal void Step(float dt)

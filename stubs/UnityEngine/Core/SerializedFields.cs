@@ -176,12 +176,13 @@ namespace UnityEngine
 			return v;
 		}
 
-		/// <summary>A component for a field: one the scene table made, else the scene's shared placeholder of a project type, else a new placeholder.</summary>
+		/// <summary>A component for a field: one the scene table made (not for UI widgets), else the scene's shared placeholder of a project type, else a new placeholder.</summary>
 		static Component FindComponent(Type t, string name)
 		{
 			if (t == typeof(Transform) || t == typeof(RectTransform))
 				return NewPlaceholder(name).transform;
-			Component c = table.FirstOrDefault(x => !x.destroyed && t.IsInstanceOfType(x));
+			// UI widgets (Text, Button, Slider...) are each the inspector's own object, never another one of the scene.
+			Component c = t.Namespace == "UnityEngine.UI" ? null : table.FirstOrDefault(x => !x.destroyed && t.IsInstanceOfType(x));
 			if (c != null)
 				return c;
 			bool project = t.Assembly != typeof(Object).Assembly;

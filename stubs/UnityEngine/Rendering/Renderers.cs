@@ -23,15 +23,42 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (_mesh == null)
+				if (sharedMesh == null)
 					_mesh = new Mesh();
 				return _mesh;
 			}
 			set { _mesh = value; }
 		}
 
-		/// <summary>The mesh (null if none).</summary>
-		public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; } }
+		/// <summary>The mesh (null if none; on a placeholder object, the unit cube its model stands for).</summary>
+		public Mesh sharedMesh
+		{
+			get
+			{
+				if (_mesh == null && gameObject != null && gameObject.placeholder)
+					_mesh = PlaceholderCube();
+				return _mesh;
+			}
+			set { _mesh = value; }
+		}
+
+		/// <summary>A cube of size 1 around the origin: the model of a placeholder prefab.</summary>
+		internal static Mesh PlaceholderCube()
+		{
+			Vector3[] v = new Vector3[8];
+			for (int i = 0; i < 8; i++)
+				v[i] = new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f);
+			int[] quads = { 0, 2, 3, 1, 4, 5, 7, 6, 0, 4, 6, 2, 1, 3, 7, 5, 0, 1, 5, 4, 2, 6, 7, 3 };
+			int[] t = new int[36];
+			for (int q = 0; q < 6; q++)
+			{
+				int a = quads[q * 4], b = quads[q * 4 + 1], c = quads[q * 4 + 2], d = quads[q * 4 + 3];
+				new[] { a, b, c, a, c, d }.CopyTo(t, q * 6);
+			}
+			Mesh m = new Mesh { name = "Cube", vertices = v, triangles = t };
+			m.RecalculateNormals();
+			return m;
+		}
 	}
 
 	/// <summary>Base of the renderers: material, shadow settings and world bounds.</summary>
@@ -44,12 +71,12 @@ namespace UnityEngine
 		public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
 		public bool receiveShadows { get; set; } = true;
 
-		/// <summary>The material; a blank one stands for the material a scene's model carries when none was assigned.</summary>
+		/// <summary>The material (null if none; on a placeholder object, a blank one for the material its model carries).</summary>
 		public Material sharedMaterial
 		{
 			get
 			{
-				if (_material == null)
+				if (_material == null && gameObject != null && gameObject.placeholder)
 					_material = new Material((Shader)null);
 				return _material;
 			}
@@ -61,7 +88,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!_ownMaterial)
+				if (!_ownMaterial && sharedMaterial != null)
 				{
 					_material = new Material(sharedMaterial);
 					_ownMaterial = true;
@@ -83,13 +110,15 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>World-space box around the mesh; without a mesh, a unit cube at the transform (a placeholder model).</summary>
+		/// <summary>World-space box around the mesh (empty at the object's position without one).</summary>
 		public Bounds bounds
 		{
 			get
 			{
 				Mesh m = BoundsMesh;
-				Bounds local = m != null && m.vertexCount > 0 ? m.bounds : new Bounds(Vector3.zero, Vector3.one);
+				if (m == null || m.vertexCount == 0)
+					return new Bounds(transform.position, Vector3.zero);
+				Bounds local = m.bounds;
 				Matrix4x4 w = transform.localToWorldMatrix;
 				Vector3 c = local.center, e = local.extents;
 				Bounds b = new Bounds(w.MultiplyPoint3x4(c), Vector3.zero);
@@ -108,8 +137,19 @@ namespace UnityEngine
 	/// <summary>Renders a skinned (animated) mesh.</summary>
 	public class SkinnedMeshRenderer : Renderer
 	{
-		/// <summary>The skinned mesh.</summary>
-		public Mesh sharedMesh { get; set; }
+		Mesh _mesh;
+
+		/// <summary>The skinned mesh (on a placeholder object, the unit cube its model stands for).</summary>
+		public Mesh sharedMesh
+		{
+			get
+			{
+				if (_mesh == null && gameObject != null && gameObject.placeholder)
+					_mesh = MeshFilter.PlaceholderCube();
+				return _mesh;
+			}
+			set { _mesh = value; }
+		}
 
 		protected override Mesh BoundsMesh { get { return sharedMesh; } }
 	}
