@@ -721,6 +721,8 @@ namespace DalreLor.Shared.Hex
 			citySelected.unityCityObject.GetComponent<CityUIHelper>().ShowCityInfo();
 			citySelected = null;
 			ClearWorkingTerrains ();
+			_inCityUIHelper.ClearConstructionList ();
+			_inCityUIHelper.ClearBuildingList ();
 			if(notificationWindowsWasOpenened){
 				ShowNotificationWindow();
 			}

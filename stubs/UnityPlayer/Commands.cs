@@ -304,9 +304,9 @@ namespace UnityPlayer
 					return "Count " + list.Count + (items ? ": [" + string.Join(", ", list.Cast<object>().Select(x => Format(x, false))) + "]" : "");
 			}
 			Type type = value.GetType();
-			FieldInfo name = type.GetField("name");
-			if (!type.IsValueType && name != null && value.ToString() == type.FullName)
-				return type.Name + " " + name.GetValue(value);
+			object name = type.GetField("name")?.GetValue(value) ?? type.GetProperty("name")?.GetValue(value);
+			if (name != null && value.ToString() == type.FullName)
+				return type.Name + " " + name;
 			return value.ToString();
 		}
 	}

@@ -108,6 +108,46 @@ namespace UnityPlayer
 
 			hexWorld.inputBoxHelper = InputBox();
 			hexWorld.inputBoxObject = hexWorld.inputBoxHelper.gameObject;
+
+			// The combat window carries its helper (Fight and Cancel hide the helper's own object). The ranged zone carries its
+			// outline; it is left active so its helper awakes, and the first HideUnitActionPanel hides it.
+			hexWorld.uiCombatHelper = Child(world, "CombatWindow", typeof(UICombatHelper)).GetComponent<UICombatHelper>();
+			hexWorld.combatWindowObject = hexWorld.uiCombatHelper.gameObject;
+			hexWorld.combatWindowObject.SetActive(false);
+			hexWorld.hexZoneObject = new GameObject("HexZone", typeof(RageSpline), typeof(HexZoneHelper));
+			hexWorld.hexZoneHelper = hexWorld.hexZoneObject.GetComponent<HexZoneHelper>();
+			hexWorld.inCityUIObject = CityScreen();
+		}
+
+		/// <summary>
+		/// The hidden city screen: its construction item prefab (icon Image as child 0, label Text as child 1, inactive until listed)
+		/// and the management panel's toggle buttons, one per CityManageEnum value, labelled with its name.
+		/// </summary>
+		static GameObject CityScreen()
+		{
+			GameObject screen = new GameObject("InCityUI", typeof(RectTransform), typeof(InCityUIHelper));
+			InCityUIHelper helper = screen.GetComponent<InCityUIHelper>();
+			GameObject item = new GameObject("ConstructionItem", typeof(RectTransform), typeof(Button), typeof(InCityConstructHelper));
+			Child(item, "Icon", typeof(Image));
+			Child(item, "Label", typeof(Text));
+			item.SetActive(false);
+			helper.constructionItem = item;
+			UIExpansionHelper expansion = Child(screen, "Expansion", typeof(UIExpansionHelper)).GetComponent<UIExpansionHelper>();
+			expansion.txtManage = Child(expansion.gameObject, "txtManage", typeof(Text)).GetComponent<Text>();
+			foreach (CityManageEnum manage in Enum.GetValues(typeof(CityManageEnum)))
+			{
+				GameObject button = Child(expansion.gameObject, "btn" + manage, typeof(UIManageButtonHelper));
+				UIManageButtonHelper manageHelper = button.GetComponent<UIManageButtonHelper>();
+				manageHelper.manage = manage;
+				manageHelper.expansionHelper = expansion;
+				manageHelper.toggle = button.AddComponent<Toggle>();
+				manageHelper.txtManage = Child(button, "txtManage", typeof(Text)).GetComponent<Text>();
+				manageHelper.txtManage.text = manage.ToString();
+				typeof(UIExpansionHelper).GetField("btn" + manage).SetValue(expansion, manageHelper);
+			}
+			helper.expansionHelper = expansion;
+			screen.SetActive(false);
+			return screen;
 		}
 
 		/// <summary>A button child named after a unit action whose click calls HexWorld.UnitAction_NAME when there is one.</summary>
@@ -128,10 +168,10 @@ namespace UnityPlayer
 			helper.txtMessage = Child(box, "Message", typeof(Text)).GetComponent<Text>();
 			helper.txtMessageShadow = Child(box, "MessageShadow", typeof(Text)).GetComponent<Text>();
 			helper.inputField = Child(box, "InputField", typeof(InputField)).GetComponent<InputField>();
-			helper.btnOk = BoxButton(box, "Ok", helper);
-			helper.btnCancel = BoxButton(box, "Cancel", helper);
-			helper.btnYes = BoxButton(box, "Yes", helper);
-			helper.btnNo = BoxButton(box, "No", helper);
+			helper.btnOk = BoxButton(box, "btnOk", helper);
+			helper.btnCancel = BoxButton(box, "btnCancel", helper);
+			helper.btnYes = BoxButton(box, "btnYes", helper);
+			helper.btnNo = BoxButton(box, "btnNo", helper);
 			helper.HideButtons();
 			box.SetActive(false);
 			return helper;

@@ -1,0 +1,310 @@
+using System.Collections.Generic;
+using System.Linq;
+using DalreLor.MyCiv;
+using DalreLor.Shared.Game;
+using DalreLor.Shared.Hex;
+using DalreLor.Shared.Hex.Generator;
+using DalreLor.Shared.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The city screen's jobs through InCityUIHelper and its helpers, in a new game whose settler has just founded a city (which opens its screen).
+	/// </summary>
+	public class CityScreenTests
+	{
+		readonly HexWorld world;
+		readonly InCityUIHelper screen;
+		readonly City city;
+
+		public CityScreenTests()
+		{
+			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			world = HexWorld.instance;
+			screen = world._inCityUIHelper;
+			TestGame.Ok("call HexWorld.UnitAction_City");
+			city = Global.userPlayer.cities[0];
+		}
+
+		static List<T> Rows<T>(GameObject list) where T : Component
+		{
+			return Enumerable.Range(0, list.transform.childCount).Select(i => list.transform.GetChild(i).GetComponent<T>()).Where(c => c != null).ToList();
+		}
+
+		static string Label(Component row)
+		{
+			return row.transform.GetChild(1).GetComponent<Text>().text;
+		}
+
+		/// <summary>Clicks the construction list's item of that name, as its button does.</summary>
+		void Pick(string name)
+		{
+			Rows<InCityConstructHelper>(screen.gridUnitConstruction).Concat(Rows<InCityConstructHelper>(screen.gridBuildingConstruction))
+				.First(r => (r.unitType != null ? r.unitType.name : r.buildingType.name) == name).UpdateConstructInfo();
+		}
+
+		static int Turns(int cost, int production)
+		{
+			return (cost + production - 1) / production;
+		}
+
+		void EndTurn()
+		{
+			world.DoEndOfTurn();
+			Assert.True(TestGame.RunUntil(() => !world.isEndOfTurn));
+		}
+
+		/// <summary>A second city: a settler put on the nearest land hex where one may found, selected by a tap and founding there.</summary>
+		City SecondCity()
+		{
+			screen.Close();
+			HexData hex = world.GetHexDataInRadius(city.position, 8).First(h => h.units.Count == 0 && h.biome != BiomeEnum.Ocean && h.biome != BiomeEnum.Lake
+				&& h.biome != BiomeEnum.Mountain && Global.userPlayer.SettlerCanBuild(h.worldPosition));
+			world.PlaceUnit(UnitTypeEnum.Settler, hex.worldPosition, Global.userPlayer);
+			Assert.True(world.ClickAt(hex.worldPosition));
+			world.UnitAction_City();
+			return hex.city;
+		}
+
+		[Fact]
+		public void TheScreenOpensFromTheLabelThePanelOrANotificationAndCloses()
+		{
+			Assert.Equal(Global.GameStateEnum.InCity, Global.gameState);
+			Assert.True(world.inCityUIObject.activeSelf);
+			Assert.Equal(city.name, screen.txtCityName.text);
+			Assert.Equal("1", screen.txtCitySize.text);
+			Assert.Equal("+" + city.production, screen.txtProduction.text);
+			Assert.Equal("1/1", screen.txtWorkers.text);
+			Assert.Equal("Nothing", screen.txtInConstruction.text);
+			Assert.Equal(new[] { "Settler(" + Turns(60, city.production) + ")", "Worker(" + Turns(30, city.production) + ")", "Warrior(" + Turns(25, city.production) + ")" },
+				Rows<InCityConstructHelper>(screen.gridUnitConstruction).Select(Label));
+			Assert.Equal(new[] { "Monument", "Barracks" }, Rows<InCityConstructHelper>(screen.gridBuildingConstruction).Select(r => r.buildingType.name));
+			Assert.Equal("(0) Palace", Assert.Single(Rows<Text>(screen.gridBuildings)).text);
+
+			CityUIHelper label = city.unityCityObject.GetComponent<CityUIHelper>();
+			Assert.False(label.cityInfoObject.activeSelf);
+			screen.Close();
+			Assert.Equal(Global.GameStateEnum.World, Global.gameState);
+			Assert.False(world.inCityUIObject.activeSelf);
+			Assert.True(label.cityInfoObject.activeSelf);
+
+			// Opened again from its label, left by GoOutFromCity, then opened from the cities panel: the lists are not doubled.
+			label.btnCity.onClick.Invoke();
+			Assert.Equal(Global.GameStateEnum.InCity, Global.gameState);
+			world.GoOutFromCity();
+			Assert.Equal(Global.GameStateEnum.World, Global.gameState);
+			Assert.True(label.cityInfoObject.activeSelf);
+			Assert.Single(Rows<UICityInfoHelper>(world.uiCitiesHelper.gridCities)).btnSelectCity.onClick.Invoke();
+			Assert.Equal(Global.GameStateEnum.InCity, Global.gameState);
+			Assert.Equal(3, Rows<InCityConstructHelper>(screen.gridUnitConstruction).Count);
+			Assert.Single(Rows<Text>(screen.gridBuildings));
+			screen.Close();
+
+			// An empty queue is notified at the end of the turn; the notice opens the city.
+			EndTurn();
+			UINotificationButton notice = Rows<UINotificationButton>(world.notificationHelper.gridNotification).First(n => n.type == NotificationTypeEnum.CityConstructionQueueEmpty);
+			notice.GoAndDelete();
+			Assert.Equal(Global.GameStateEnum.InCity, Global.gameState);
+			Assert.Equal(city, screen.citySelected);
+		}
+
+		[Fact]
+		public void NextAndPreviousGoRoundTheOwnCities()
+		{
+			screen.GoNextCity();
+			Assert.Equal(city, screen.citySelected);
+			City second = SecondCity();
+			Assert.Equal(second, screen.citySelected);
+			Assert.Equal(second.name, screen.txtCityName.text);
+			screen.GoNextCity();
+			Assert.Equal(city.name, screen.txtCityName.text);
+			Assert.Equal(city, world.citySelected);
+			screen.GoPrevCity();
+			screen.GoPrevCity();
+			Assert.Equal(city.name, screen.txtCityName.text);
+			Assert.Equal(3, Rows<InCityConstructHelper>(screen.gridUnitConstruction).Count);
+		}
+
+		[Fact]
+		public void AStartedConstructionEndsAsAUnitOnTheMap()
+		{
+			Pick("Monument");
+			Assert.Equal("2", screen.txtBuildingCulture.text);
+			Assert.Equal("1", screen.txtBuildingMaintenanceCost.text);
+			Assert.Equal("BUY : " + 40 * Global.constructionCostRatio + " $", screen.txtBuy.text);
+			Assert.False(screen.btnBuy.interactable);
+
+			Pick("Warrior");
+			Assert.Equal("6", screen.txtUnitAttack.text);
+			screen.StartConstruction();
+			int turns = Turns(25, city.production);
+			Assert.Equal("Warrior(" + turns + ")", screen.txtInConstruction.text);
+			Assert.Equal(25, screen.sliderInConstruction.maxValue);
+			screen.Close();
+
+			for (int i = 0; i < turns && city.units.Count == 0; i++)
+			{
+				EndTurn();
+			}
+			Unit warrior = Assert.Single(city.units);
+			Assert.Equal(UnitTypeEnum.Warrior, warrior.type.type);
+			Assert.Contains(warrior, city.cityHexData.units);
+			Assert.NotNull(warrior.unityMainObject);
+			Assert.Equal(ConstructTypeEnum.None, city.constructType);
+		}
+
+		[Fact]
+		public void BuyingPaysTheCitysPriceOnceAndPlacesTheUnit()
+		{
+			Global.userPlayer.gold = 1000;
+			Pick("Warrior");
+			screen.StartConstruction();
+			Pick("Warrior");
+			int price = city.GetPriceToBuyUnit(world.GetUnitType(UnitTypeEnum.Warrior));
+			Assert.Equal("BUY : " + price + " $", screen.txtBuy.text);
+			Assert.True(screen.btnBuy.interactable);
+			screen.BuyConstruction();
+			Assert.Equal(1000 - price, Global.userPlayer.gold);
+			Assert.Equal(ConstructTypeEnum.None, city.constructType);
+			Assert.Equal(UnitTypeEnum.Warrior, city.cityHexData.units.Last().type.type);
+			Assert.StartsWith((1000 - price) + " ", world.txtGold.text);
+			Assert.False(screen.btnBuy.interactable);
+
+			// One purchase per turn: the Monument is not bought.
+			Pick("Monument");
+			Assert.False(screen.btnBuy.interactable);
+			screen.BuyConstruction();
+			Assert.Equal(1000 - price, Global.userPlayer.gold);
+			Assert.Single(city.buildings);
+		}
+
+		[Fact]
+		public void ABoughtBuildingCanBeDeletedButNotThePalace()
+		{
+			Global.userPlayer.gold = 1000;
+			Pick("Monument");
+			screen.BuyConstruction();
+			Assert.Equal(1000 - 40 * Global.constructionCostRatio, Global.userPlayer.gold);
+			List<InCityBuildingHelper> rows = Rows<InCityBuildingHelper>(screen.gridBuildings);
+			Assert.Equal(new[] { "(0) Palace", "(1) Monument" }, rows.Select(r => r.GetComponent<Text>().text));
+			Assert.DoesNotContain("Monument", Rows<InCityConstructHelper>(screen.gridBuildingConstruction).Select(r => r.buildingType.name));
+			Assert.Equal("+" + city.culture, screen.txtCulture.text);
+			Engine.RunFrame();
+			Assert.True(rows[0].buttonObject == null);
+
+			rows[1].Delete();
+			Engine.RunFrame();
+			Assert.Single(city.buildings);
+			Assert.Single(Rows<InCityBuildingHelper>(screen.gridBuildings));
+			Assert.Contains("Monument", Rows<InCityConstructHelper>(screen.gridBuildingConstruction).Select(r => r.buildingType.name));
+			Assert.Equal("+" + city.culture, screen.txtCulture.text);
+		}
+
+		[Fact]
+		public void RenamingTakesANonEmptyAcceptedName()
+		{
+			string name = city.name;
+			CityUIHelper label = city.unityCityObject.GetComponent<CityUIHelper>();
+			screen.ChangeCityName();
+			Assert.True(screen.panelChangeCityName.activeSelf);
+			Assert.Equal("Enter City Name ...", screen.txtNewCityNamePlaceholder.text);
+			screen.ChangeCityName_Accepted();
+			Assert.Equal(name, city.name);
+			Assert.False(screen.panelChangeCityName.activeSelf);
+
+			screen.ChangeCityName();
+			screen.txtNewCityName.text = "Lutetia";
+			screen.ChangeCityName_Cancelled();
+			Assert.Equal(name, city.name);
+			Assert.False(screen.panelChangeCityName.activeSelf);
+
+			screen.ChangeCityName();
+			screen.txtNewCityName.text = "Lutetia";
+			screen.ChangeCityName_Accepted();
+			Assert.Equal("Lutetia", city.name);
+			Assert.Equal("Lutetia", screen.txtCityName.text);
+			Assert.Equal("Lutetia", label.txtCityName.text);
+		}
+
+		[Fact]
+		public void ManageModesAndWorkedTilesChangeTheNumbers()
+		{
+			// Custom: a marker on every owned tile (mountains aside), each with its work button; at size 1 one tile besides the city's.
+			UIExpansionHelper expansion = screen.expansionHelper;
+			Assert.Equal("Balanced", expansion.txtManage.text);
+			expansion.btnCustom.SetToggle();
+			Assert.Equal(CityManageEnum.Custom, city.manage);
+			Assert.Equal("Custom", expansion.txtManage.text);
+			Assert.False(expansion.btnBalanced.toggle.isOn);
+			List<WorkingTerrainHelper> tiles = Rows<WorkingTerrainHelper>(world.uiWorkingTerrainsObject);
+			Assert.Equal(city.ownedTerrains.Count(h => h.biome != BiomeEnum.Mountain), tiles.Count);
+			Assert.All(tiles, t => Assert.True(t.btnWork.gameObject.activeSelf));
+			WorkingTerrainHelper worked = tiles.First(t => t.terrain == city.workingTerrains[1]);
+			WorkingTerrainHelper other = tiles.First(t => !city.workingTerrains.Contains(t.terrain));
+			Assert.True(worked.workedObject.activeSelf);
+			other.btnWork.onClick.Invoke();
+			Assert.DoesNotContain(other.terrain, city.workingTerrains);
+			worked.btnWork.onClick.Invoke();
+			Assert.Equal("0/1", screen.txtWorkers.text);
+			Assert.Equal("+" + city.production, screen.txtProduction.text);
+			other = Rows<WorkingTerrainHelper>(world.uiWorkingTerrainsObject).First(t => t.terrain == other.terrain);
+			other.btnWork.onClick.Invoke();
+			Assert.Equal(new[] { city.cityHexData, other.terrain }, city.workingTerrains);
+			Assert.Equal("1/1", screen.txtWorkers.text);
+			Assert.True(Rows<WorkingTerrainHelper>(world.uiWorkingTerrainsObject).First(t => t.terrain == other.terrain).workedObject.activeSelf);
+
+			// Production: the city works its most productive tile, the markers show only the worked tiles, without buttons.
+			expansion.btnProduction.SetToggle();
+			Assert.Equal("Production", expansion.txtManage.text);
+			Assert.Equal(city.ownedTerrains.Where(h => h != city.cityHexData && h.biome != BiomeEnum.Mountain).Max(Score), Score(city.workingTerrains[1]));
+			Assert.Equal("+" + city.production, screen.txtProduction.text);
+			tiles = Rows<WorkingTerrainHelper>(world.uiWorkingTerrainsObject);
+			Assert.Equal(2, tiles.Count);
+			Assert.All(tiles, t => Assert.False(t.btnWork.gameObject.activeSelf));
+		}
+
+		static int Score(HexData hex)
+		{
+			hex.GetFoodProductionGold(out int f, out int p, out int g, out int s);
+			return f + 4 * p + g + s;
+		}
+
+		[Fact]
+		public void ATileNextToTheTerritoryIsBoughtByItsDistance()
+		{
+			List<BuyingTerrainHelper> offers = Rows<BuyingTerrainHelper>(world.uiWorkingTerrainsObject);
+			Assert.NotEmpty(offers);
+			Assert.All(offers, o => Assert.Equal(120, o.cost));
+			BuyingTerrainHelper offer = offers[0];
+			Assert.False(offer.btnBuy.interactable);
+			offer.Buy();
+			Assert.Null(offer.terrain.territory);
+
+			Global.userPlayer.gold = 1000;
+			offer.Buy();
+			Assert.Equal(880, Global.userPlayer.gold);
+			Assert.Equal(city, offer.terrain.territory);
+			Assert.Contains(offer.terrain, city.ownedTerrains);
+			Assert.Contains(Rows<BuyingTerrainHelper>(world.uiWorkingTerrainsObject), o => o.cost == 160 && o.terrain.worldPosition.DistanceTo(city.position) == 3);
+		}
+
+		[Fact]
+		public void TheTradeListShowsTheCitysRoutes()
+		{
+			City second = SecondCity();
+			world.AddCommercialExchange(new CommercialExchange() { nbTurns = 10, fromCity = new CommercialExchangeSide() { city = second, gold = 2 }, toCity = new CommercialExchangeSide() { city = city } });
+			screen.ShowTrade();
+			Assert.True(screen.tradeHelper.gameObject.activeSelf);
+			UICommInfoHelper row = Assert.Single(Rows<UICommInfoHelper>(screen.tradeHelper.lstTrades));
+			Assert.Equal(second.name, row.txtFromCity.text);
+			Assert.Equal(city.name, row.txtToCity.text);
+			Assert.Equal("2", row.txtGold.text);
+			screen.HideTrade();
+			Assert.False(screen.tradeHelper.gameObject.activeSelf);
+			Assert.Empty(Rows<UICommInfoHelper>(screen.tradeHelper.lstTrades));
+		}
+	}
+}
