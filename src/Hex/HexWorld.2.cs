@@ -973,11 +973,12 @@ namespace DalreLor.Shared.Hex
                     if (units.TryGetValue(ids[i], out toUnit))
                     {
                         // A carried unit is linked both ways, hidden, and removed from its hex's
-                        // unit list so it only exists inside its carrier.
+                        // unit list so it only exists inside its carrier; it awaits no orders.
                         fromUnit.transportedUnits.Add(toUnit);
                         toUnit.transportedInUnit = fromUnit;
                         toUnit.unityMainObject.SetActive(false);
                         _hexes[toUnit.position.x, toUnit.position.y].units.Remove(toUnit);
+                        lstUnitsNoAction.Remove(toUnit);
                     }
                 }
             }

@@ -604,9 +604,11 @@ namespace DalreLor.Shared.Hex {
                             }
                             else {
                                 // Without animations, bombardment is resolved at once and uses up
-                                // the movement points.
+                                // the movement points; a bomb is used up, as after its flight above.
                                 Combat();
                                 unitSelected = unitSelectedForBattle;
+                                if (unitSelected.type.combatType == UnitCombatTypeEnum.Bomb)
+                                    DeleteUnit(unitSelected);
 
                                 Global.gameState = Global.GameStateEnum.World;
 

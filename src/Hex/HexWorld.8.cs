@@ -140,12 +140,11 @@ namespace DalreLor.Shared.Hex
 						}
 					}else
 					{
-						// The defender survived. If the attacker also fell to zero it dies and the
-						// defender is set to 1 HP.
+						// The defender survived. If the attacker fell to zero it dies; the defender
+						// keeps the hit points it has left.
 						if(unitSelected.currentHitPoints<=0)			//lose
 						{
 							DeleteUnit(unitSelected);
-							targetBattleUnit.currentHitPoints=1;
 						}
 					}
 				}else
@@ -761,7 +760,7 @@ namespace DalreLor.Shared.Hex
 							uiObj.SetActive(true);
 							rt.anchoredPosition=new Vector3(0, ypos, 0);
 							ypos+=space;
-						}
+						}else uiObj.SetActive(false);
 					}else uiObj.SetActive(false);
 					
 					// Cancel is always shown and takes the next slot up.

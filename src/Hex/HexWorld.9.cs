@@ -144,9 +144,9 @@ namespace DalreLor.Shared.Hex
                             }
                         }
 
-                        // Buttons whose action belongs to the unit type but is not shown are left
-                        // in their earlier active state, because only the else branch below
-                        // deactivates buttons.
+                        // A button of the unit type's actions that the rules do not allow here is
+                        // hidden, or it would keep the state an earlier selection left.
+                        btnChild.SetActive(bShowAction);
                         if (bShowAction)
                         {
                             RectTransform tileRect = btnChild.GetComponent<RectTransform>();

@@ -729,7 +729,7 @@ namespace DalreLor.Shared.UI
             if (txtNewCityName.text.Length>0)
             {
                 HexWorld.instance.CityAction_ChangeCityName(this.citySelected, this.txtNewCityName.text);
-                this.txtCityName.text = txtNewCityName.text;
+                this.SetCityName(txtNewCityName.text);
             }
             this.panelChangeCityName.SetActive(false);
         }

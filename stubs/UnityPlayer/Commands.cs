@@ -8,12 +8,13 @@ using System.Reflection;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace UnityPlayer
 {
 	/// <summary>
-	/// Runs one command line and answers it: frames, call, click, set, get, tap, pinch, key, add, quit.
+	/// Runs one command line and answers it: frames, call, click, set, get, tap, drag, pinch, key, add, quit.
 	/// </summary>
 	public static class Commands
 	{
@@ -52,6 +53,16 @@ namespace UnityPlayer
 						Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began, tapCount = taps });
 						Engine.RunFrame();
 						Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended, tapCount = taps });
+						Engine.RunFrame();
+						return "ok";
+					case "drag":
+						// One finger put down at the first point, moved to the second, lifted there.
+						Vector2 from = new Vector2(Number(args[1]), Number(args[2])), to = new Vector2(Number(args[3]), Number(args[4]));
+						Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began, tapCount = 1 });
+						Engine.RunFrame();
+						Input.SetTouches(new Touch { position = to, phase = TouchPhase.Moved, tapCount = 1, deltaPosition = to - from });
+						Engine.RunFrame();
+						Input.SetTouches(new Touch { position = to, phase = TouchPhase.Ended, tapCount = 1 });
 						Engine.RunFrame();
 						return "ok";
 					case "pinch":
@@ -261,13 +272,19 @@ namespace UnityPlayer
 			return float.Parse(text, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>Converts a command argument to a parameter or member type: numbers, text, booleans, enums by name, vectors "x,y[,z]", objects by name, lists and data as json.</summary>
+		/// <summary>Converts a command argument to a parameter or member type: numbers, text, booleans, enums by name, vectors "x,y[,z]", a pointer event at "x,y", objects by name, "@PATH" for a live value, lists and data as json.</summary>
 		static object Convert(string text, Type type)
 		{
 			if (type == typeof(string))
 				return text;
 			if (text == "null" && !type.IsValueType)
 				return null;
+			// "@PATH": a live value, as the editor lets one drag a scene object into a debug call.
+			if (text.StartsWith("@"))
+			{
+				object value = Resolve(text.Substring(1));
+				return type.IsInstanceOfType(value) ? value : throw new ArgumentException(text + " is no " + type.Name);
+			}
 			if (type.IsEnum)
 				return Enum.Parse(type, text, true);
 			if (type == typeof(Vector2) || type == typeof(Vector3))
@@ -275,6 +292,8 @@ namespace UnityPlayer
 				float[] v = text.Split(',').Select(Number).ToArray();
 				return type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
 			}
+			if (type == typeof(BaseEventData) || type == typeof(PointerEventData))
+				return new PointerEventData(EventSystem.current) { position = (Vector2)Convert(text, typeof(Vector2)) };
 			if ((text.StartsWith("[") || text.StartsWith("{")) && !typeof(UnityEngine.Object).IsAssignableFrom(type))
 				return JsonSerializer.Deserialize(text, type, new JsonSerializerOptions { IncludeFields = true });
 			if (type == typeof(GameObject))

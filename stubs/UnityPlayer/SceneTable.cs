@@ -82,6 +82,12 @@ namespace UnityPlayer
 			// Both camera scripts start disabled: StartGame enables CameraHelper and the tutorial enables CameraTutorialHelper.
 			cam.GetComponent<CameraHelper>().enabled = false;
 			cam.GetComponent<CameraTutorialHelper>().enabled = false;
+			// The tutorial's hidden message panels are each the object of its helper; the 2D one's Next button goes a step on.
+			CameraTutorialHelper tutorial = cam.GetComponent<CameraTutorialHelper>();
+			tutorial.uiTutorial2DObject = Panel(typeof(UITutorial2DHelper));
+			tutorial.uiTutorial3DObject = Panel(typeof(UITutorial3DHelper));
+			GameObject next = tutorial.uiTutorial2DObject.GetComponent<UITutorial2DHelper>().buttonNext = Child(tutorial.uiTutorial2DObject, "buttonNext", typeof(Button));
+			next.GetComponent<Button>().onClick.AddListener(tutorial.RunNextTutorialStep);
 
 			GameObject world = new GameObject("HexWorld", typeof(HexWorld), typeof(TranslationManager));
 			HexWorld hexWorld = world.GetComponent<HexWorld>();
@@ -97,13 +103,14 @@ namespace UnityPlayer
 			panel.SetActive(false);
 			hexWorld.unitActionPanel = panel;
 
-			// The tooltip prefab: its first child is the panel whose children HexTooltipHelper finds by name.
+			// The tooltip prefab: its first child is the (hidden) panel whose children HexTooltipHelper finds by name.
 			GameObject tooltip = new GameObject("HexTooltip", typeof(RectTransform), typeof(HexTooltipHelper));
 			GameObject tooltipPanel = Child(tooltip, "Panel", typeof(Image));
 			Child(tooltipPanel, "txtTerrain", typeof(Text));
 			Child(tooltipPanel, "txtFood", typeof(Text));
 			Child(tooltipPanel, "txtProduction", typeof(Text));
 			Child(tooltipPanel, "imgResource", typeof(Image));
+			tooltipPanel.SetActive(false);
 			hexWorld.hexTooltip = tooltip;
 
 			hexWorld.inputBoxHelper = InputBox();
@@ -117,6 +124,66 @@ namespace UnityPlayer
 			hexWorld.hexZoneObject = new GameObject("HexZone", typeof(RageSpline), typeof(HexZoneHelper));
 			hexWorld.hexZoneHelper = hexWorld.hexZoneObject.GetComponent<HexZoneHelper>();
 			hexWorld.inCityUIObject = CityScreen();
+			// The windows the inspector holds hidden, each the object of its helper: diplomacy, players, commercial board, trade.
+			hexWorld.diplomacyObject = Panel(typeof(UIDiplomacyHelper));
+			hexWorld.playersObject = Panel(typeof(UIPlayersHelper));
+			hexWorld.commercialObject = Panel(typeof(UICommBoardHelper));
+			Panel(typeof(UITradeHelper));
+			// The map's hidden windows: notifications, troops, cities, debug; the resource overlay; the minimap.
+			hexWorld.notificationObject = Panel(typeof(UINotificationHelper));
+			hexWorld.troopsObject = Panel(typeof(UITroopsHelper));
+			hexWorld.citiesObject = Panel(typeof(UICitiesHelper));
+			Panel(typeof(UIDebugHelper));
+			hexWorld.allUIResources = Panel(typeof(MeshFilter));
+			hexWorld.miniMapObject = MiniMap();
+			// The road and railroad networks, each drawn by its own HexUrban, as the inspector wires UrbanHelper.urbans.
+			hexWorld.urbanHelper = new GameObject("Urbans", typeof(UrbanHelper)).GetComponent<UrbanHelper>();
+			hexWorld.urbanHelper.urbans = new List<UrbanUnityInfo>();
+			foreach (UrbanImprovementTypeEnum urban in new[] { UrbanImprovementTypeEnum.Roads, UrbanImprovementTypeEnum.Railroads })
+				hexWorld.urbanHelper.urbans.Add(new UrbanUnityInfo { urbanType = urban, hexUrban = Child(hexWorld.urbanHelper.gameObject, urban.ToString(), typeof(HexUrban)).GetComponent<HexUrban>() });
+			// The unit info panel: its list of carried units holds the hidden button it copies as its first child, which a refill keeps.
+			UIUnitInfoHelper unitInfo = hexWorld.unitInfoHelper = new GameObject("UnitInfo", typeof(UIUnitInfoHelper)).GetComponent<UIUnitInfoHelper>();
+			unitInfo.lstTransportedUnits = Child(unitInfo.gameObject, "lstTransportedUnits", typeof(RectTransform));
+			unitInfo.btnTransportedUnitPrefab = Child(unitInfo.lstTransportedUnits, "btnTransportedUnit", typeof(Button));
+			unitInfo.btnTransportedUnitPrefab.AddComponent<UICboUnitHelper>();
+			unitInfo.btnTransportedUnitPrefab.SetActive(false);
+			// The hidden save panel and its row prefab, whose parts are its children; the row's menu link stays None (World.json).
+			hexWorld.uiSettingsObject = Panel(typeof(UISettingsHelper));
+			GameObject row = Child(hexWorld.uiSettingsObject, "SavedGameRow", typeof(SaveGameInfoHelper));
+			SaveGameInfoHelper rowHelper = row.GetComponent<SaveGameInfoHelper>();
+			rowHelper.toggle = Child(row, "Toggle", typeof(Toggle)).GetComponent<Toggle>();
+			rowHelper.backgroundToggleObject = Child(rowHelper.toggle.gameObject, "Background", typeof(Image));
+			rowHelper.imgToggle = Child(row, "Icon", typeof(Image)).GetComponent<Image>();
+			rowHelper.txtFileName = Child(row, "Label", typeof(Text)).GetComponent<Text>();
+			hexWorld.uiSettingsObject.GetComponent<UISettingsHelper>().buttonSavedGamePrefab = row;
+		}
+
+		/// <summary>The hidden minimap: the small map shown, the big map (centred on the 1024 x 768 screen) hidden, and the hexagon sprites it paints with.</summary>
+		static GameObject MiniMap()
+		{
+			GameObject map = Panel(typeof(UIMiniMapHelper));
+			UIMiniMapHelper helper = map.GetComponent<UIMiniMapHelper>();
+			helper.panelMiniMap = Child(map, "PanelMiniMap", typeof(RawImage));
+			helper.miniMap = helper.panelMiniMap.GetComponent<RawImage>();
+			helper.panelBigMap = Child(map, "PanelBigMap", typeof(RawImage));
+			helper.bigMap = helper.panelBigMap.GetComponent<RawImage>();
+			helper.bigMap.rectTransform.position = new Vector3(512, 384, 0);
+			helper.bigMap.rectTransform.sizeDelta = new Vector2(768, 576);
+			helper.panelBigMap.SetActive(false);
+			helper.hexagon = Hexagon(Color.white);
+			helper.hexagonDanger = Hexagon(Color.red);
+			helper.hexagonUnit = Hexagon(Color.blue);
+			return map;
+		}
+
+		/// <summary>An 8 x 8 pointy-top hexagon of that colour on a clear square: rows of them overlap by a quarter, as the minimap lays them.</summary>
+		static Texture2D Hexagon(Color colour)
+		{
+			Texture2D texture = new Texture2D(8, 8);
+			for (int y = 0; y < 8; y++)
+				for (int x = 0; x < 8; x++)
+					texture.SetPixel(x, y, Mathf.Abs(y - 3.5f) <= 4 - Mathf.Abs(x - 3.5f) / 2 ? colour : Color.clear);
+			return texture;
 		}
 
 		/// <summary>
@@ -182,6 +249,14 @@ namespace UnityPlayer
 			Button button = Child(box, name, typeof(Button)).GetComponent<Button>();
 			button.onClick.AddListener(helper.CloseInputBox);
 			return button;
+		}
+
+		/// <summary>A hidden window named after its helper, which it carries.</summary>
+		static GameObject Panel(Type helper)
+		{
+			GameObject go = new GameObject(helper.Name, typeof(RectTransform), helper);
+			go.SetActive(false);
+			return go;
 		}
 
 		static GameObject Child(GameObject parent, string name, Type component)

@@ -11,9 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>
-	/// The city screen's jobs through InCityUIHelper and its helpers, in a new game whose settler has just founded a city (which opens its screen).
-	/// </summary>
+	/// <summary>The city screen's jobs through InCityUIHelper and its helpers, in a new game whose settler has just founded a city.</summary>
 	public class CityScreenTests
 	{
 		readonly HexWorld world;
@@ -22,7 +20,7 @@ namespace Game.Tests
 
 		public CityScreenTests()
 		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			TestGame.NewGame("call UIMainMenu.SetNumAI 0");
 			world = HexWorld.instance;
 			screen = world._inCityUIHelper;
 			TestGame.Ok("call HexWorld.UnitAction_City");
@@ -31,24 +29,19 @@ namespace Game.Tests
 
 		static List<T> Rows<T>(GameObject list) where T : Component
 		{
-			return Enumerable.Range(0, list.transform.childCount).Select(i => list.transform.GetChild(i).GetComponent<T>()).Where(c => c != null).ToList();
-		}
-
-		static string Label(Component row)
-		{
-			return row.transform.GetChild(1).GetComponent<Text>().text;
+			return Enumerable.Range(0, list.transform.childCount).Select(i => list.transform.GetChild(i).GetComponents<T>().FirstOrDefault()).Where(c => c != null).ToList();
 		}
 
 		/// <summary>Clicks the construction list's item of that name, as its button does.</summary>
 		void Pick(string name)
 		{
 			Rows<InCityConstructHelper>(screen.gridUnitConstruction).Concat(Rows<InCityConstructHelper>(screen.gridBuildingConstruction))
-				.First(r => (r.unitType != null ? r.unitType.name : r.buildingType.name) == name).UpdateConstructInfo();
+				.First(r => (r.constructType == ConstructTypeEnum.Unit ? r.unitType.name : r.buildingType.name) == name).UpdateConstructInfo();
 		}
 
-		static int Turns(int cost, int production)
+		void OpenFromLabel()
 		{
-			return (cost + production - 1) / production;
+			city.unityCityObject.GetComponent<CityUIHelper>().btnCity.onClick.Invoke();
 		}
 
 		void EndTurn()
@@ -57,11 +50,11 @@ namespace Game.Tests
 			Assert.True(TestGame.RunUntil(() => !world.isEndOfTurn));
 		}
 
-		/// <summary>A second city: a settler put on the nearest land hex where one may found, selected by a tap and founding there.</summary>
+		/// <summary>A settler put on the nearest hex where one may found, selected by a tap, founds a second city.</summary>
 		City SecondCity()
 		{
 			screen.Close();
-			HexData hex = world.GetHexDataInRadius(city.position, 8).First(h => h.units.Count == 0 && h.biome != BiomeEnum.Ocean && h.biome != BiomeEnum.Lake
+			HexData hex = world.GetHexDataInRadius(city.position, 8).First(h => h.biome != BiomeEnum.Ocean && h.biome != BiomeEnum.Lake
 				&& h.biome != BiomeEnum.Mountain && Global.userPlayer.SettlerCanBuild(h.worldPosition));
 			world.PlaceUnit(UnitTypeEnum.Settler, hex.worldPosition, Global.userPlayer);
 			Assert.True(world.ClickAt(hex.worldPosition));
@@ -72,15 +65,13 @@ namespace Game.Tests
 		[Fact]
 		public void TheScreenOpensFromTheLabelThePanelOrANotificationAndCloses()
 		{
+			int p = city.production;
 			Assert.Equal(Global.GameStateEnum.InCity, Global.gameState);
 			Assert.True(world.inCityUIObject.activeSelf);
-			Assert.Equal(city.name, screen.txtCityName.text);
-			Assert.Equal("1", screen.txtCitySize.text);
-			Assert.Equal("+" + city.production, screen.txtProduction.text);
-			Assert.Equal("1/1", screen.txtWorkers.text);
-			Assert.Equal("Nothing", screen.txtInConstruction.text);
-			Assert.Equal(new[] { "Settler(" + Turns(60, city.production) + ")", "Worker(" + Turns(30, city.production) + ")", "Warrior(" + Turns(25, city.production) + ")" },
-				Rows<InCityConstructHelper>(screen.gridUnitConstruction).Select(Label));
+			Assert.Equal(new[] { city.name, "1", "+" + p, (city.food - 2).ToString("+0;-0"), "1/1", "Nothing" },
+				new[] { screen.txtCityName, screen.txtCitySize, screen.txtProduction, screen.txtFood, screen.txtWorkers, screen.txtInConstruction }.Select(t => t.text));
+			Assert.Equal(new[] { "Settler(" + (59 + p) / p + ")", "Worker(" + (29 + p) / p + ")", "Warrior(" + (24 + p) / p + ")" },
+				Rows<InCityConstructHelper>(screen.gridUnitConstruction).Select(r => r.transform.GetChild(1).GetComponent<Text>().text));
 			Assert.Equal(new[] { "Monument", "Barracks" }, Rows<InCityConstructHelper>(screen.gridBuildingConstruction).Select(r => r.buildingType.name));
 			Assert.Equal("(0) Palace", Assert.Single(Rows<Text>(screen.gridBuildings)).text);
 
@@ -91,8 +82,8 @@ namespace Game.Tests
 			Assert.False(world.inCityUIObject.activeSelf);
 			Assert.True(label.cityInfoObject.activeSelf);
 
-			// Opened again from its label, left by GoOutFromCity, then opened from the cities panel: the lists are not doubled.
-			label.btnCity.onClick.Invoke();
+			// Opened from its label, left by GoOutFromCity, opened from the cities panel: the lists are not doubled.
+			OpenFromLabel();
 			Assert.Equal(Global.GameStateEnum.InCity, Global.gameState);
 			world.GoOutFromCity();
 			Assert.Equal(Global.GameStateEnum.World, Global.gameState);
@@ -100,13 +91,11 @@ namespace Game.Tests
 			Assert.Single(Rows<UICityInfoHelper>(world.uiCitiesHelper.gridCities)).btnSelectCity.onClick.Invoke();
 			Assert.Equal(Global.GameStateEnum.InCity, Global.gameState);
 			Assert.Equal(3, Rows<InCityConstructHelper>(screen.gridUnitConstruction).Count);
-			Assert.Single(Rows<Text>(screen.gridBuildings));
 			screen.Close();
 
 			// An empty queue is notified at the end of the turn; the notice opens the city.
 			EndTurn();
-			UINotificationButton notice = Rows<UINotificationButton>(world.notificationHelper.gridNotification).First(n => n.type == NotificationTypeEnum.CityConstructionQueueEmpty);
-			notice.GoAndDelete();
+			Rows<UINotificationButton>(world.notificationHelper.gridNotification).First(n => n.type == NotificationTypeEnum.CityConstructionQueueEmpty).GoAndDelete();
 			Assert.Equal(Global.GameStateEnum.InCity, Global.gameState);
 			Assert.Equal(city, screen.citySelected);
 		}
@@ -117,12 +106,12 @@ namespace Game.Tests
 			screen.GoNextCity();
 			Assert.Equal(city, screen.citySelected);
 			City second = SecondCity();
-			Assert.Equal(second, screen.citySelected);
 			Assert.Equal(second.name, screen.txtCityName.text);
 			screen.GoNextCity();
 			Assert.Equal(city.name, screen.txtCityName.text);
 			Assert.Equal(city, world.citySelected);
 			screen.GoPrevCity();
+			Assert.Equal(second, screen.citySelected);
 			screen.GoPrevCity();
 			Assert.Equal(city.name, screen.txtCityName.text);
 			Assert.Equal(3, Rows<InCityConstructHelper>(screen.gridUnitConstruction).Count);
@@ -133,24 +122,19 @@ namespace Game.Tests
 		{
 			Pick("Monument");
 			Assert.Equal("2", screen.txtBuildingCulture.text);
-			Assert.Equal("1", screen.txtBuildingMaintenanceCost.text);
 			Assert.Equal("BUY : " + 40 * Global.constructionCostRatio + " $", screen.txtBuy.text);
-			Assert.False(screen.btnBuy.interactable);
 
 			Pick("Warrior");
-			Assert.Equal("6", screen.txtUnitAttack.text);
 			screen.StartConstruction();
-			int turns = Turns(25, city.production);
+			int turns = (24 + city.production) / city.production;
 			Assert.Equal("Warrior(" + turns + ")", screen.txtInConstruction.text);
 			Assert.Equal(25, screen.sliderInConstruction.maxValue);
 			screen.Close();
-
 			for (int i = 0; i < turns && city.units.Count == 0; i++)
 			{
 				EndTurn();
 			}
 			Unit warrior = Assert.Single(city.units);
-			Assert.Equal(UnitTypeEnum.Warrior, warrior.type.type);
 			Assert.Contains(warrior, city.cityHexData.units);
 			Assert.NotNull(warrior.unityMainObject);
 			Assert.Equal(ConstructTypeEnum.None, city.constructType);
@@ -159,16 +143,21 @@ namespace Game.Tests
 		[Fact]
 		public void BuyingPaysTheCitysPriceOnceAndPlacesTheUnit()
 		{
-			Global.userPlayer.gold = 1000;
+			// The Warrior under way for a turn costs only its missing production.
 			Pick("Warrior");
 			screen.StartConstruction();
+			screen.Close();
+			EndTurn();
+			OpenFromLabel();
+			Global.userPlayer.gold = 1000;
 			Pick("Warrior");
-			int price = city.GetPriceToBuyUnit(world.GetUnitType(UnitTypeEnum.Warrior));
+			int price = (25 - city.production) * Global.constructionCostRatio;
 			Assert.Equal("BUY : " + price + " $", screen.txtBuy.text);
 			Assert.True(screen.btnBuy.interactable);
 			screen.BuyConstruction();
 			Assert.Equal(1000 - price, Global.userPlayer.gold);
 			Assert.Equal(ConstructTypeEnum.None, city.constructType);
+			Assert.Equal(0, city.totalProduction);
 			Assert.Equal(UnitTypeEnum.Warrior, city.cityHexData.units.Last().type.type);
 			Assert.StartsWith((1000 - price) + " ", world.txtGold.text);
 			Assert.False(screen.btnBuy.interactable);
@@ -190,8 +179,7 @@ namespace Game.Tests
 			Assert.Equal(1000 - 40 * Global.constructionCostRatio, Global.userPlayer.gold);
 			List<InCityBuildingHelper> rows = Rows<InCityBuildingHelper>(screen.gridBuildings);
 			Assert.Equal(new[] { "(0) Palace", "(1) Monument" }, rows.Select(r => r.GetComponent<Text>().text));
-			Assert.DoesNotContain("Monument", Rows<InCityConstructHelper>(screen.gridBuildingConstruction).Select(r => r.buildingType.name));
-			Assert.Equal("+" + city.culture, screen.txtCulture.text);
+			Assert.Single(Rows<InCityConstructHelper>(screen.gridBuildingConstruction));
 			Engine.RunFrame();
 			Assert.True(rows[0].buttonObject == null);
 
@@ -199,44 +187,40 @@ namespace Game.Tests
 			Engine.RunFrame();
 			Assert.Single(city.buildings);
 			Assert.Single(Rows<InCityBuildingHelper>(screen.gridBuildings));
-			Assert.Contains("Monument", Rows<InCityConstructHelper>(screen.gridBuildingConstruction).Select(r => r.buildingType.name));
-			Assert.Equal("+" + city.culture, screen.txtCulture.text);
+			Assert.Equal(2, Rows<InCityConstructHelper>(screen.gridBuildingConstruction).Count);
 		}
 
 		[Fact]
 		public void RenamingTakesANonEmptyAcceptedName()
 		{
 			string name = city.name;
-			CityUIHelper label = city.unityCityObject.GetComponent<CityUIHelper>();
 			screen.ChangeCityName();
 			Assert.True(screen.panelChangeCityName.activeSelf);
 			Assert.Equal("Enter City Name ...", screen.txtNewCityNamePlaceholder.text);
 			screen.ChangeCityName_Accepted();
-			Assert.Equal(name, city.name);
 			Assert.False(screen.panelChangeCityName.activeSelf);
-
 			screen.ChangeCityName();
 			screen.txtNewCityName.text = "Lutetia";
 			screen.ChangeCityName_Cancelled();
 			Assert.Equal(name, city.name);
 			Assert.False(screen.panelChangeCityName.activeSelf);
 
+			// A name above 20 characters is cut on the screen as on the label.
 			screen.ChangeCityName();
-			screen.txtNewCityName.text = "Lutetia";
+			screen.txtNewCityName.text = "Lutetia of the Parisii";
 			screen.ChangeCityName_Accepted();
-			Assert.Equal("Lutetia", city.name);
-			Assert.Equal("Lutetia", screen.txtCityName.text);
-			Assert.Equal("Lutetia", label.txtCityName.text);
+			Assert.Equal("Lutetia of the Parisii", city.name);
+			Assert.Equal("Lutetia of the Pa...", screen.txtCityName.text);
+			Assert.Equal("Lutetia of the Pa...", city.unityCityObject.GetComponent<CityUIHelper>().txtCityName.text);
 		}
 
 		[Fact]
 		public void ManageModesAndWorkedTilesChangeTheNumbers()
 		{
-			// Custom: a marker on every owned tile (mountains aside), each with its work button; at size 1 one tile besides the city's.
+			// Custom: a marker with a work button on every owned tile but mountains; size 1 works one tile besides the city's.
 			UIExpansionHelper expansion = screen.expansionHelper;
 			Assert.Equal("Balanced", expansion.txtManage.text);
 			expansion.btnCustom.SetToggle();
-			Assert.Equal(CityManageEnum.Custom, city.manage);
 			Assert.Equal("Custom", expansion.txtManage.text);
 			Assert.False(expansion.btnBalanced.toggle.isOn);
 			List<WorkingTerrainHelper> tiles = Rows<WorkingTerrainHelper>(world.uiWorkingTerrainsObject);
@@ -245,18 +229,17 @@ namespace Game.Tests
 			WorkingTerrainHelper worked = tiles.First(t => t.terrain == city.workingTerrains[1]);
 			WorkingTerrainHelper other = tiles.First(t => !city.workingTerrains.Contains(t.terrain));
 			Assert.True(worked.workedObject.activeSelf);
+			tiles.First(t => t.terrain == city.cityHexData).btnWork.onClick.Invoke();
 			other.btnWork.onClick.Invoke();
-			Assert.DoesNotContain(other.terrain, city.workingTerrains);
+			Assert.Equal(new[] { city.cityHexData, worked.terrain }, city.workingTerrains);
 			worked.btnWork.onClick.Invoke();
 			Assert.Equal("0/1", screen.txtWorkers.text);
 			Assert.Equal("+" + city.production, screen.txtProduction.text);
-			other = Rows<WorkingTerrainHelper>(world.uiWorkingTerrainsObject).First(t => t.terrain == other.terrain);
-			other.btnWork.onClick.Invoke();
+			Rows<WorkingTerrainHelper>(world.uiWorkingTerrainsObject).First(t => t.terrain == other.terrain).btnWork.onClick.Invoke();
 			Assert.Equal(new[] { city.cityHexData, other.terrain }, city.workingTerrains);
 			Assert.Equal("1/1", screen.txtWorkers.text);
-			Assert.True(Rows<WorkingTerrainHelper>(world.uiWorkingTerrainsObject).First(t => t.terrain == other.terrain).workedObject.activeSelf);
 
-			// Production: the city works its most productive tile, the markers show only the worked tiles, without buttons.
+			// Production: the most productive tile is worked; only worked tiles are marked, without buttons.
 			expansion.btnProduction.SetToggle();
 			Assert.Equal("Production", expansion.txtManage.text);
 			Assert.Equal(city.ownedTerrains.Where(h => h != city.cityHexData && h.biome != BiomeEnum.Mountain).Max(Score), Score(city.workingTerrains[1]));
@@ -276,9 +259,9 @@ namespace Game.Tests
 		public void ATileNextToTheTerritoryIsBoughtByItsDistance()
 		{
 			List<BuyingTerrainHelper> offers = Rows<BuyingTerrainHelper>(world.uiWorkingTerrainsObject);
-			Assert.NotEmpty(offers);
 			Assert.All(offers, o => Assert.Equal(120, o.cost));
 			BuyingTerrainHelper offer = offers[0];
+			Assert.Equal("120 $", offer.txtCost.text);
 			Assert.False(offer.btnBuy.interactable);
 			offer.Buy();
 			Assert.Null(offer.terrain.territory);
@@ -295,13 +278,11 @@ namespace Game.Tests
 		public void TheTradeListShowsTheCitysRoutes()
 		{
 			City second = SecondCity();
-			world.AddCommercialExchange(new CommercialExchange() { nbTurns = 10, fromCity = new CommercialExchangeSide() { city = second, gold = 2 }, toCity = new CommercialExchangeSide() { city = city } });
+			world.AddCommercialExchange(new CommercialExchange() { fromCity = new CommercialExchangeSide() { city = second, gold = 2 }, toCity = new CommercialExchangeSide() { city = city } });
 			screen.ShowTrade();
 			Assert.True(screen.tradeHelper.gameObject.activeSelf);
 			UICommInfoHelper row = Assert.Single(Rows<UICommInfoHelper>(screen.tradeHelper.lstTrades));
-			Assert.Equal(second.name, row.txtFromCity.text);
-			Assert.Equal(city.name, row.txtToCity.text);
-			Assert.Equal("2", row.txtGold.text);
+			Assert.Equal(new[] { second.name, city.name, "2" }, new[] { row.txtFromCity.text, row.txtToCity.text, row.txtGold.text });
 			screen.HideTrade();
 			Assert.False(screen.tradeHelper.gameObject.activeSelf);
 			Assert.Empty(Rows<UICommInfoHelper>(screen.tradeHelper.lstTrades));

@@ -1,100 +1,290 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
+using DalreLor.Shared.Hex.Generator;
 using DalreLor.Shared.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityPlayer;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
+	/// <summary>
+	/// Saved games: the in-game save panel, continuing from the main menu, deleting, the Dropbox folder
+	/// (a folder under the persistent data path stands in for the account), and the crash save and report.
+	/// </summary>
 	public class SaveGameTests
 	{
-		readonly ITestOutputHelper output;
-		public SaveGameTests(ITestOutputHelper output) { this.output = output; }
-
 		static string Get(string path)
 		{
 			return Commands.Run("get " + path);
 		}
 
-		static List<string> Snapshot()
+		/// <summary>A new game with one computer player whose settler founds the capital.</summary>
+		static void NewGameWithCity()
 		{
-			List<string> s = new List<string>();
-			HexWorld w = HexWorld.instance;
-			s.Add("turn " + Global.turnNumber + " city " + Global.currentCityId + " unit " + Global.currentUnitId + " txt " + Get("HexWorld.txtTurn.text") + " gold " + Get("HexWorld.txtGold.text"));
-			foreach (Player p in Global.players)
-			{
-				s.Add("P " + p.name + " gold " + p.gold + " civ " + p.civilization?.race + " col " + p.color + " ctl " + p.control + " search " + p.searchPoint + " cur " + p.currentSearch?.type + " dir " + p.techDirection + " war " + p.isAtWar + " cap " + p.capital?.id
-					+ " ab " + string.Join(",", p.abilities.Select(a => a.ability + "=" + a.value)) + " age " + p.civilizationAge?.age + " gpt " + p.goldPerTurn + " spt " + p.searchPointPerTurn);
-				s.Add("  techs " + string.Join(",", p.technologies.Select(t => t.type).OrderBy(t => t)));
-				s.Add("  dipl " + string.Join(",", p.diplomacy.Select(d => d.player.name + "=" + d.diplomacy + "/" + d.lastCommunication)));
-				foreach (City c in p.cities)
-					s.Add("  C " + c.id + " " + c.name + " " + c.position.x + "," + c.position.y + " size " + c.size + " hp " + c.hp + " f " + c.totalFood + " p " + c.totalProduction + " cu " + c.totalCulture + " cons " + c.constructType + "/" + c.buildingInConstruction?.type + "/" + c.unitInConstruction?.type
-						+ " manage " + c.manage + " cap " + c.isCapital + " food " + c.food + " prod " + c.production + " gold " + c.gold + " search " + c.search
-						+ " owned " + string.Join(" ", c.ownedTerrains.Select(h => h.worldPosition.x + "," + h.worldPosition.y)) + " working " + string.Join(" ", c.workingTerrains.Select(h => h.worldPosition.x + "," + h.worldPosition.y))
-						+ " b " + string.Join(",", c.buildings.Select(b => b.type.type)) + " units " + string.Join(",", c.units.Select(u => u.id)));
-				foreach (Unit u in p.units)
-					s.Add("  U " + u.id + " " + u.type.type + " " + u.name + " " + u.position.x + "," + u.position.y + " hp " + u.currentHitPoints + "/" + u.hitPoints + " mp " + u.currentMovePoints + "/" + u.movePoints + " act " + u.currentAction + " tgt " + u.targetPosition + " orig " + u.origin?.id + " hex " + (u.unitHexData == null ? "null" : u.unitHexData.worldPosition.x + "," + u.unitHexData.worldPosition.y) + " onhex " + w.GetHexData(u.position).units.Contains(u));
-				s.Add("  tac " + p.tacticals.Count);
-			}
-			int vis = 0, fog = 0, terr = 0, urb = 0, own = 0;
-			string biomes = "";
-			for (int y = 0; y < w._hexes.GetLength(1); y++)
-				for (int x = 0; x < w._hexes.GetLength(0); x++)
-				{
-					HexData h = w._hexes[x, y];
-					if (h.visibility == HexVisibility.Visible) vis++;
-					if (h.visibility == HexVisibility.FogOfWar) fog++;
-					if (h.terrainImprovement != null) terr++;
-					if (h.urbanImprovement != null) urb++;
-					if (h.territory != null) own++;
-					biomes += (int)h.biome;
-				}
-			s.Add("vis " + vis + " fog " + fog + " terr " + terr + " urb " + urb + " own " + own + " biomes " + biomes.GetHashCode());
-			s.Add("notif " + string.Join(",", Enumerable.Range(0, w.notificationHelper.gridNotification.transform.childCount).Select(i => w.notificationHelper.gridNotification.transform.GetChild(i).GetComponent<UINotificationButton>().type)) + " trades " + w.allCommExchanges.Count);
-			return s;
+			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			TestGame.Ok("call HexWorld.UnitAction_City");
+			TestGame.Ok("call HexWorld.GoOutFromCity");
+		}
+
+		/// <summary>What a reloaded game shows again: turn, players, gold, cities and units.</summary>
+		static string Describe()
+		{
+			return Global.turnNumber + " " + string.Join(" | ", Global.players.Select(p => p.name + " " + p.gold + " " + p.civilization.race
+				+ string.Concat(p.cities.Select(c => " " + c.name + "@" + c.position.x + "," + c.position.y + "/" + c.size))
+				+ string.Concat(p.units.Select(u => " " + u.type.type + "@" + u.position.x + "," + u.position.y + "/" + u.currentHitPoints))));
+		}
+
+		/// <summary>Ticks the listed row of that name and selects it, as a tap on it does.</summary>
+		static void Pick(string name)
+		{
+			SaveGameInfoHelper row = Resources.FindObjectsOfTypeAll<SaveGameInfoHelper>().First(r => r.txtFileName.text == name);
+			row.toggle.isOn = true;
+			row.Select();
+		}
+
+		/// <summary>Opens the in-game panel and saves under a new name.</summary>
+		static void SaveAs(string title)
+		{
+			TestGame.Ok("call HexWorld.ShowUISettings");
+			TestGame.Ok("call UISettingsHelper.NewNameChanged " + title);
+			TestGame.Ok("set UISettingsHelper.inputNewName.text " + title);
+			TestGame.Ok("call UISettingsHelper.SaveGame");
+		}
+
+		static bool InWorld()
+		{
+			return SceneManager.GetActiveScene().name == "World" && Global.gameState == Global.GameStateEnum.World && Global.userPlayer != null;
 		}
 
 		[Fact]
-		public void Explore()
+		public void InGamePanelSavesUnderANameOverTheSelectedFileAndLoadsIt()
 		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 2");
-			output.WriteLine(Commands.Run("call HexWorld.UnitAction_City"));
-			output.WriteLine(Commands.Run("call HexWorld.GoOutFromCity"));
-			for (int t = 0; t < 25; t++)
-			{
-				output.WriteLine(Commands.Run("call HexWorld.DoEndOfTurn"));
-				TestGame.RunUntil(() => !HexWorld.instance.isEndOfTurn, 600);
-				Engine.RunFrames(3);
-			}
-			List<string> before = Snapshot();
-			TestGame.Ok("call HexWorld.ShowUISettings");
-			TestGame.Ok("set UISettingsHelper.inputNewName.text Trip");
+			NewGameWithCity();
+			SaveAs("Panel");
+			Assert.Equal(Global.GameStateEnum.Settings, Global.gameState);
+			string file = Global.savedGameFolder + "Panel.myciv";
+			Assert.Equal("Panel", File.ReadLines(file).First());
+			Assert.Equal("Game saved : Panel", Get("UISettingsHelper.txtLog.text"));
+
+			// Selecting the row clears the name; saving again writes over that file.
+			Global.userPlayer.gold = 77;
+			string saved = Describe();
+			Pick("Panel");
+			Assert.Equal("", Get("UISettingsHelper.inputNewName.text"));
+			Assert.Equal("True", Get("UISettingsHelper.buttonLoadGame.interactable"));
 			TestGame.Ok("call UISettingsHelper.SaveGame");
-			output.WriteLine(string.Join("\n", File.ReadAllText(Path.Combine(Global.savedGameFolder, "Trip.myciv")).Split((char)10).Where(l => l.Length < 300)));
-			TestGame.Ok("call UISettingsHelper.lstSavedGamesObject.transform.children.0.gameObject.SaveGameInfoHelper.toggle.set_isOn true");
-			Commands.Run("set UISettingsHelper.lstSavedGamesObject.transform.children.0.gameObject.SaveGameInfoHelper.toggle.isOn true");
-			TestGame.Ok("call UISettingsHelper.lstSavedGamesObject.transform.children.0.gameObject.SaveGameInfoHelper.Select");
+			TestGame.Ok("call HexWorld.CloseUISettings");
+			Assert.Equal(Global.GameStateEnum.World, Global.gameState);
+			Assert.Equal("False", Get("HexWorld.uiSettingsObject.activeSelf"));
+
+			// Loading it from the panel leaves this game for the saved one, gold 77 included.
+			Global.userPlayer.gold = 5;
+			TestGame.Ok("call HexWorld.ShowUISettings");
+			Pick("Panel");
 			TestGame.Ok("call UISettingsHelper.LoadGame");
-			for (int f = 0; f < 200; f++) { Engine.RunFrame(); if (Global.players.Count > 1) output.WriteLine(f + " " + Global.gameState + " " + Global.players[1].gold + " " + (Global.players[1].cities.Count > 0 ? Global.players[1].cities[0].totalProduction : -1)); }
-			Assert.True(TestGame.RunUntil(() => HexWorld.instance != null && Global.gameState == Global.GameStateEnum.World && Global.userPlayer != null, 3000));
-			Engine.RunFrames(3);
-			List<string> after = Snapshot();
-			for (int i = 0; i < Math.Max(before.Count, after.Count); i++)
+			Assert.True(TestGame.RunUntil(InWorld));
+			Assert.Equal(saved, Describe());
+		}
+
+		[Fact]
+		public void ContinueFromTheMenuRestoresTurnPlayersGoldCitiesAndUnits()
+		{
+			NewGameWithCity();
+			for (int turn = 0; turn < 3; turn++)
 			{
-				string b = i < before.Count ? before[i] : "";
-				string a = i < after.Count ? after[i] : "";
-				output.WriteLine((a == b ? "= " : "B ") + b);
-				if (a != b) output.WriteLine("A " + a);
+				TestGame.Ok("call HexWorld.DoEndOfTurn");
+				Assert.True(TestGame.RunUntil(() => !HexWorld.instance.isEndOfTurn && Global.gameState == Global.GameStateEnum.World));
 			}
-			Assert.Equal(before, after);
+			SaveAs("Continue");
+			string saved = Describe();
+			TestGame.Ok("call HexWorld.QuitGame");
+			Engine.RunFrames(3);
+
+			TestGame.Ok("call UIMainMenu.ShowContinueMenu");
+			Assert.Equal("False", Get("UIMainMenu.buttonLoadGame.interactable"));
+			Pick("Continue");
+			Assert.Equal("True", Get("UIMainMenu.buttonLoadGame.interactable"));
+			TestGame.Ok("call UIMainMenu.LoadGame");
+			Assert.True(TestGame.RunUntil(InWorld));
+			Assert.Equal(saved, Describe());
+			Assert.Equal("TURN : 4", Get("HexWorld.txtTurn.text"));
+		}
+
+		[Fact]
+		public void MenuListsAutosavesFirstAndRefusesANewerSave()
+		{
+			TestGame.LoadMenu();
+			File.WriteAllLines(Global.savedGameFolder + "Newer.myciv", new[] { "A newer one", "9.5" });
+			File.WriteAllLines(Global.savedGameFolder + "Zauto.myciv", new[] { "Autosave Turn 9", Global.saveGameVersion.ToString() });
+			try
+			{
+				TestGame.LoadMenu();
+				string[] titles = Object.FindObjectOfType<UIMainMenu>().lstSavedGamesObject.GetComponentsInChildren<SaveGameInfoHelper>(true).Select(r => r.txtFileName.text).ToArray();
+				Assert.Contains("Autosave Turn 9", titles);
+				Assert.Equal(titles.Count(t => t.StartsWith("Autosave")), titles.TakeWhile(t => t.StartsWith("Autosave")).Count());
+				Pick("A newer one");
+				TestGame.Ok("call UIMainMenu.LoadGame");
+				Engine.RunFrames(5);
+				Assert.Equal("True", Get("UIMainMenu.uiMessageBoxObject.activeSelf"));
+				Assert.Equal("This saved game comes from a newer version.", Get("UIMainMenu.messageBoxHelper.txtMessage.text"));
+				Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+			}
+			finally
+			{
+				File.Delete(Global.savedGameFolder + "Newer.myciv");
+				File.Delete(Global.savedGameFolder + "Zauto.myciv");
+			}
+		}
+
+		[Fact]
+		public void DeleteAsksFirstAndRemovesTheFileOnlyOnYes()
+		{
+			TestGame.LoadMenu();
+			string file = Global.savedGameFolder + "Doomed.myciv";
+			File.WriteAllLines(file, new[] { "Doomed", "0.26" });
+			TestGame.LoadMenu();
+			int rows = Global.savedGames.Count;
+			Pick("Doomed");
+			TestGame.Ok("call UIMainMenu.DeleteSelectedFile");
+			Assert.Equal("Are you sure you want to delete the file Doomed ?", Get("UIMainMenu.inputBox.txtMessage.text"));
+			TestGame.Ok("click UIMainMenu.inputBox.btnNo");
+			Assert.True(File.Exists(file));
+			Assert.Equal(rows.ToString(), Get("UIMainMenu.lstSavedGamesObject.transform.childCount"));
+
+			TestGame.Ok("call UIMainMenu.DeleteSelectedFile");
+			TestGame.Ok("click UIMainMenu.inputBox.btnYes");
+			Engine.RunFrame();
+			Assert.False(File.Exists(file));
+			Assert.Equal((rows - 1).ToString(), Get("UIMainMenu.lstSavedGamesObject.transform.childCount"));
+		}
+
+		/// <summary>The Dropbox folder of that name (a folder under the persistent data path), holding one other file.</summary>
+		static string DropBoxFolder(string name)
+		{
+			string folder = Path.Combine(Application.persistentDataPath, "DropBox", name);
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a save");
+			return folder;
+		}
+
+		/// <summary>From a new menu, lists the Dropbox root, opens the folder and selects its only save.</summary>
+		static void OpenDropBoxSave(string folder, string file)
+		{
+			TestGame.LoadMenu();
+			TestGame.Ok("call UIMainMenu.OpenDropBox");
+			Engine.RunFrames(2);
+			Assert.Equal("/", Get("UIMainMenu.dropBoxLog.text"));
+			Pick(folder);
+			Engine.RunFrames(2);
+			Assert.Equal("/" + folder, Get("UIMainMenu.dropBoxLog.text"));
+			Assert.Equal("1", Get("UIMainMenu.lstSavedGamesObject.transform.childCount"));
+			Pick(file);
+			Assert.Equal(file, Get("UIMainMenu.dropBoxLog.text"));
+		}
+
+		[Fact]
+		public void DropBoxSaveIsDownloadedAndLoaded()
+		{
+			NewGameWithCity();
+			string saved = Describe();
+			HexWorld.instance.SaveGame(Path.Combine(DropBoxFolder("Cloud"), "Cloud.myciv"), "Cloud");
+			OpenDropBoxSave("Cloud", "Cloud.myciv");
+			TestGame.Ok("call UIMainMenu.LoadGame");
+			Assert.True(TestGame.RunUntil(InWorld));
+			Assert.True(File.Exists(Global.savedGameTempDropBoxFolder + "Cloud.myciv"));
+			Assert.Equal(saved, Describe());
+		}
+
+		[Fact]
+		public void DropBoxDeleteRemovesTheFileThereAndAFailedDownloadIsShownAndLogged()
+		{
+			TestGame.LoadMenu();
+			string folder = DropBoxFolder("Old");
+			File.WriteAllLines(Path.Combine(folder, "Gone.myciv"), new[] { "Gone", "0.26" });
+			OpenDropBoxSave("Old", "Gone.myciv");
+			File.Delete(Path.Combine(folder, "Gone.myciv"));
+			TestGame.Ok("call UIMainMenu.LoadGame");
+			Engine.RunFrames(2);
+			Assert.Equal("Download Failure : File not found : /Old/Gone.myciv", Get("UIMainMenu.dropBoxLog.text"));
+			Assert.Contains("DropBoxDownload Failure : File not found", File.ReadAllText(Global.errorLogFile));
+			Assert.Equal("False", Get("UIMainMenu.panLoading.activeSelf"));
+
+			File.WriteAllLines(Path.Combine(folder, "Old.myciv"), new[] { "Old", "0.26" });
+			OpenDropBoxSave("Old", "Old.myciv");
+			TestGame.Ok("call UIMainMenu.DeleteSelectedFile");
+			TestGame.Ok("click UIMainMenu.inputBox.btnYes");
+			Engine.RunFrames(2);
+			Assert.False(File.Exists(Path.Combine(folder, "Old.myciv")));
+			Assert.Equal("0", Get("UIMainMenu.lstSavedGamesObject.transform.childCount"));
+		}
+
+		/// <summary>Crashes HexWorld.Update (a unit said to move, none is), answers the report question with that button, checks both saves and the way back to the menu; returns what was logged.</summary>
+		static string CrashAndAnswer(string button)
+		{
+			NewGameWithCity();
+			string[] before = Directory.GetFiles(Global.savedGameError);
+			File.Delete(Global.savedGameFolder + "AutoSaveCrash.myciv");
+			HexWorld.instance.unitIsMoving = true;
+			Engine.RunFrame();
+			Assert.Equal("The game has crashed. Send the error report ?", Get("HexWorld.inputBoxHelper.txtMessage.text"));
+			Assert.Equal("CrashedGame", File.ReadLines(Assert.Single(Directory.GetFiles(Global.savedGameError).Except(before))).First());
+			string log = "";
+			Application.LogCallback onLog = (text, trace, type) => log += text;
+			Application.logMessageReceived += onLog;
+			TestGame.Ok("click HexWorld.inputBoxHelper." + button);
+			Application.logMessageReceived -= onLog;
+			Assert.Equal("AutoSave Crash", File.ReadLines(Global.savedGameFolder + "AutoSaveCrash.myciv").First());
+			Assert.Equal("The game was saved in AutoSaveCrash.", Get("HexWorld.inputBoxHelper.txtMessage.text"));
+			TestGame.Ok("click HexWorld.inputBoxHelper.btnOk");
+			Assert.True(TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
+			return log;
+		}
+
+		[Fact]
+		public void CrashIsSavedAndOnYesTheReportIsPosted()
+		{
+			// The report's host is a placeholder: the post fails and the failure is only logged.
+			Assert.StartsWith("Api Error : ", CrashAndAnswer("btnYes"));
+		}
+
+		[Fact]
+		public void CrashReportRefusedIsNotPostedButTheGameStillSaved()
+		{
+			Assert.DoesNotContain("Api Error", CrashAndAnswer("btnNo"));
+		}
+
+		[Fact]
+		public void AfterLoadingTheUnitsAwaitingOrdersAreTheIdleOnesNotCarriedOnes()
+		{
+			// A first-turn save: the settler waits, no end of turn has made the notification yet.
+			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			HexWorld world = HexWorld.instance;
+			HexData sea = world._hexes.Cast<HexData>().First(h => h.biome == BiomeEnum.Ocean);
+			Unit ship = world.PlaceUnit(UnitTypeEnum.Trireme, sea.worldPosition, Global.userPlayer);
+			Unit passenger = world.PlaceUnit(UnitTypeEnum.Warrior, sea.worldPosition, Global.userPlayer);
+			// Boarded as a move onto the transport's hex does.
+			ship.transportedUnits.Add(passenger);
+			passenger.transportedInUnit = ship;
+			passenger.unityMainObject.SetActive(false);
+			sea.units.Remove(passenger);
+			SaveAs("Boarded");
+			TestGame.Ok("call HexWorld.CloseUISettings");
+			TestGame.Ok("call HexWorld.QuitGame");
+			Engine.RunFrames(3);
+			Pick("Boarded");
+			TestGame.Ok("call UIMainMenu.LoadGame");
+			Assert.True(TestGame.RunUntil(InWorld));
+
+			world = HexWorld.instance;
+			Unit carried = Global.userPlayer.units.Single(u => u.transportedInUnit != null);
+			Assert.False(carried.unityMainObject.activeSelf);
+			Assert.Equal(new[] { UnitTypeEnum.Settler, UnitTypeEnum.Trireme }, world.lstUnitsNoAction.Select(u => u.type.type));
+			Assert.Equal("UnitNoAction", Get("HexWorld.notificationHelper.gridNotification.transform.children.0.gameObject.UINotificationButton.type"));
 		}
 	}
 }

@@ -57,6 +57,8 @@ namespace Game.Tests
 				Ok(command);
 			Ok("call UIMainMenu.StartGame");
 			Assert.True(RunUntil(() => Global.userPlayer != null && Commands.Run("get HexWorld.inputBoxObject.activeSelf") == "True"));
+			// The user answers a frame after the prompt shows (the camera scripts enabled with it have started then).
+			Engine.RunFrame();
 			Ok("set UIInputBoxHelper.inputField.text Alice");
 			Ok("click UIInputBoxHelper.btnOk");
 			Engine.RunFrames(5);
