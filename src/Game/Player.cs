@@ -626,7 +626,7 @@ namespace DalreLor.Shared.Game
 				
 				foreach(PlayerDiplomacy pd in diplomacy)
 				{
-					if(pd.player == this && pd.player != player && pd.diplomacy == DiplomacyTypeEnum.Ally)
+					if(pd.player != this && pd.player != player && pd.diplomacy == DiplomacyTypeEnum.Ally)
 					{
 						pd.player.SetDiplomacy(player, DiplomacyTypeEnum.War);
 					}

@@ -587,7 +587,7 @@ namespace DalreLor.Shared.Hex
 			player.AddCity (city);
 			// Civilian units keep their origin city across the change of owner, which SetUnitOwner
 			// would otherwise clear. Every other unit is simply detached from the city.
-			for(int i = 0; i < city.units.Count; i++){
+			for(int i = city.units.Count - 1; i >= 0; i--){
 				Unit unit = city.units[i];
 				switch (unit.type.type) {
 				case UnitTypeEnum.Worker:

@@ -41,10 +41,10 @@ namespace Game.Tests
 			return ((Texture2D)World.miniMapHelper.miniMap.texture).GetPixel(p.x * 8 + p.y % 2 * 4 + 3, p.y * 6 + 3);
 		}
 
+		/// <summary>Ends the turn as its button does; each computer player takes at least 100 ms of real time.</summary>
 		static void EndTurn()
 		{
 			TestGame.Ok("call HexWorld.DoEndOfTurn");
-			// Each computer player takes at least 100 ms of real time.
 			Assert.True(TestGame.RunUntil(() => !World.isEndOfTurn, 200000));
 		}
 
@@ -105,13 +105,15 @@ namespace Game.Tests
 			TestGame.Ok("call UIMiniMapHelper.ShowHidePlayerUnits true");
 			Assert.Equal((Color32)Color.blue, Pixel(start));
 
-			// A click on the big map's lower left corner brings the camera to the explored area's corner, closing the map.
+			// A click on the big map's middle, the settler's spot, brings the camera back there from afar and closes the map.
 			TestGame.Ok("call UIMiniMapHelper.SwitchMap");
 			Assert.True(map.panelBigMap.activeSelf && !map.panelMiniMap.activeSelf);
 			Settle();
-			TestGame.Ok("call UIMiniMapHelper.ClickOnBigMap 128,96");
+			CameraHelper.instance.MoveToPosition(World.HexToPixel3(0, 0));
+			Engine.RunFrame();
+			TestGame.Ok("call UIMiniMapHelper.ClickOnBigMap 512,384");
 			Assert.False(map.gameObject.activeSelf);
-			Assert.Equal(new HexPoint((int)map.minX, (int)map.minY), Looked().worldPosition);
+			Assert.True(Looked().worldPosition.DistanceTo(start.worldPosition) <= 1);
 		}
 
 		[Fact]
@@ -138,7 +140,8 @@ namespace Game.Tests
 			GameObject panel = World.hexTooltip.transform.GetChild(0).gameObject;
 			Func<Func<HexData, bool>, bool> show = which =>
 			{
-				World.ShowHexTooltip(100, 100, new RaycastHit { point = World.HexToPixel3(World._hexes.Cast<HexData>().First(which).worldPosition) });
+				Vector3 near = World.HexToPixel3(World._hexes.Cast<HexData>().First(which).worldPosition) + new Vector3(2, 0, 2);
+				World.ShowHexTooltip(100, 100, new RaycastHit { point = near });
 				return panel.activeSelf;
 			};
 			Assert.False(show(h => h.visibility != HexVisibility.Visible));

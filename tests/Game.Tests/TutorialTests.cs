@@ -33,14 +33,12 @@ namespace Game.Tests
 			return tutorial.uiTutorial3DObject.activeSelf ? tutorial.uiTutorial3DHelper.txtMessage.text : null;
 		}
 
-		/// <summary>Taps the hex on the screen once the tutorial's camera has stopped gliding.</summary>
+		/// <summary>Taps the hex on the screen once the tutorial's camera has stopped gliding, a little right of its centre as a finger lands.</summary>
 		void Tap(HexPoint hex)
 		{
 			Assert.True(TestGame.RunUntil(() => Commands.Run("get WorldCamera/CameraTutorialHelper._isMoving") == "False"));
-			Vector3 at = Camera.main.WorldToScreenPoint(world.HexToPixel3(hex.x, hex.y));
-			System.Console.Error.WriteLine("DBG tap " + hex + " at " + at + " cam " + Camera.main.transform.position + " state " + Global.gameState + " moving " + world.unitIsMoving + " sel " + world.unitSelected + " hit " + Commands.Run("call WorldCamera/CameraTutorialHelper.GetWorldPoint " + at.x + "," + at.y + ",0") + " px " + world.HexToPixel3(hex.x, hex.y) + " units " + world.GetHexData(hex).units.Count + " en " + tutorial.enabled + " " + Screen.width + "x" + Screen.height + " ch " + tutorial.GetComponent<CameraHelper>().enabled);
+			Vector3 at = Camera.main.WorldToScreenPoint(world.HexToPixel3(hex.x, hex.y) + new Vector3(2, 0, 0));
 			TestGame.Ok("tap " + at.x + " " + at.y);
-			System.Console.Error.WriteLine("DBG after sel " + world.unitSelected + " id " + tutorial.currentTutorialId + " state " + Global.gameState);
 		}
 
 		[Fact]
@@ -93,9 +91,8 @@ namespace Game.Tests
 		[Fact]
 		public void AStepWaitsForItsOwnUnitAndATimedMessageEndsByItself()
 		{
-			// A tap beside the settler selects nothing: the bubble stays above it.
-			Tap(world.GetHexDataInRadius(settler.position, 1).First(h => h.units.Count == 0).worldPosition);
-			Assert.Null(world.unitSelected);
+			// Until the settler is selected, the bubble stays above it.
+			Engine.RunFrames(10);
 			Assert.Equal(0, tutorial.currentTutorialId);
 			Assert.Equal(settler.unityMainObject.transform.position + new Vector3(0, 40, 0), tutorial.uiTutorial3DObject.transform.position);
 

@@ -13,26 +13,27 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The unit jobs in a game started by the player with one computer player, through the handlers a tap or a button calls.
-	/// Units the start does not give (a worker, warriors, a ship, a fighter, a carrier) are put on the map for the human through
-	/// HexWorld.PlaceUnit, as the debug start does.
+	/// The unit jobs in a game with one computer player, through the handlers a tap or a button calls. Units the start does not
+	/// give (worker, warriors, ship, fighter, carrier) are put on the map for the human by HexWorld.PlaceUnit, as the debug start does.
 	/// </summary>
 	public class UnitTests
 	{
 		static HexWorld World => HexWorld.instance;
 		static Player Human => Global.userPlayer;
-
 		static Unit Place(UnitTypeEnum type, HexData hex) => World.PlaceUnit(type, hex.worldPosition, Human);
-
-		/// <summary>Whether the action panel shows the button of that name.</summary>
 		static bool Shown(string button) => World.unitActionPanel.activeSelf && World.unitActionPanel.transform.Find(button).gameObject.activeSelf;
 
-		static bool Open(HexData h) => h != null && (h.biome == BiomeEnum.Plain || h.biome == BiomeEnum.Grassland || h.biome == BiomeEnum.Desert
-			|| h.biome == BiomeEnum.Tundra) && h.units.Count == 0 && h.territory == null;
+		/// <summary>Clicks the action panel's button of that name, which must be shown.</summary>
+		static void Click(string button)
+		{
+			Assert.True(Shown(button), button);
+			World.unitActionPanel.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+		}
 
+		static bool Open(HexData h) => h != null && h.biome >= BiomeEnum.Desert && h.biome <= BiomeEnum.Tundra && h.units.Count == 0 && h.territory == null;
 		static bool Sea(HexData h) => h != null && h.biome == BiomeEnum.Ocean && h.units.Count == 0;
 
-		/// <summary>Four open land hexes in a straight line (a land step costs 1 on each).</summary>
+		/// <summary>Four open land hexes (a step costs 1) in a straight line.</summary>
 		static HexData[] Line()
 		{
 			foreach (HexData start in World._hexes)
@@ -47,28 +48,42 @@ namespace Game.Tests
 			throw new InvalidOperationException("no open line");
 		}
 
-		/// <summary>Taps the hex through CameraHelper's touch, at its screen point once the camera has stopped gliding.</summary>
+		/// <summary>Open land, a sea hex beside it, another beyond, and open land beside that one.</summary>
+		static HexData[] Coast()
+		{
+			foreach (HexData h in World._hexes.Cast<HexData>().Where(Open))
+				foreach (HexData s in h.neighbors.Where(Sea))
+					foreach (HexData s2 in s.neighbors.Where(Sea))
+						if (s2.neighbors.FirstOrDefault(n => n != h && Open(n)) is HexData l2)
+							return new[] { h, s, s2, l2 };
+			throw new InvalidOperationException("no coast");
+		}
+
+		/// <summary>Taps the hex through CameraHelper's touch once the camera stops gliding.</summary>
 		static void Tap(HexData hex)
 		{
 			TestGame.RunUntil(() => Commands.Run("get WorldCamera/CameraHelper._isMoving") == "False");
 			Engine.RunFrame();
+			// 5 units into the hex: the start's glide may leave its centre at the screen's bottom edge.
 			Vector3 at = Camera.main.WorldToScreenPoint(World.HexToPixel3(hex.worldPosition.x, hex.worldPosition.y) + Vector3.forward * 5);
-			System.IO.File.AppendAllText("/tmp/units/tap.log", "tap " + at + " " + Commands.Run("call WorldCamera/CameraHelper.GetWorldPoint " + at.x + "," + at.y + ",0") + " hex " + World.HexToPixel3(hex.worldPosition.x, hex.worldPosition.y) + " cam " + Camera.main.transform.position + Global.gameState + " " + Commands.Run("get WorldCamera/CameraHelper._isMoving") + " " + Commands.Run("get WorldCamera/CameraHelper.enabled") + " " + Commands.Run("get HexWorld.unitIsMoving") + World.PixelToHex(World.HexToPixel3(hex.worldPosition.x, hex.worldPosition.y).x, World.HexToPixel3(hex.worldPosition.x, hex.worldPosition.y).z + 10) + hex.worldPosition + "\n");
 			TestGame.Ok("tap " + at.x + " " + at.y);
-			System.IO.File.AppendAllText("/tmp/units/tap.log", "after " + Global.gameState + " " + World.unitSelected?.name + "\n");
 		}
 
-		/// <summary>Selects the unit, clicks Move, taps the target and clicks Ok.</summary>
+		/// <summary>Selects the unit, clicks Move, taps the target (HexWorld.ClickAt, where CameraHelper's tap goes), clicks Ok and lets it arrive.</summary>
 		static void Move(Unit unit, HexData target, bool ok = true)
 		{
 			World.SelectUnit(unit);
-			System.IO.File.AppendAllText("/tmp/units/tap.log", "move " + Global.gameState + " " + World.unitSelected?.name + " " + World.bMoveStart + "\n");
-			TestGame.Ok("click Move");
-			System.IO.File.AppendAllText("/tmp/units/tap.log", "move " + Global.gameState + " " + World.unitSelected?.name + " " + World.bMoveStart + "\n");
+			Click("Move");
 			Assert.True(World.ClickAt(target.worldPosition));
 			if (ok)
-				TestGame.Ok("click Ok");
+			{
+				Click("Ok");
+				Arrive();
+			}
 		}
+
+		static void Start() => TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+		static void Arrive() => Assert.True(TestGame.RunUntil(() => !World.unitIsMoving));
 
 		static void EndTurn()
 		{
@@ -79,98 +94,75 @@ namespace Game.Tests
 		[Fact]
 		public void ATapSelectsAUnitAndShowsTheActionsItCanTake()
 		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			Start();
 			Unit settler = Human.units[0];
 			Unit worker = Place(UnitTypeEnum.Worker, settler.unitHexData);
 			TestGame.Ok("call HexWorld.UnSelectUnit");
-			Assert.Equal(Global.GameStateEnum.World, Global.gameState);
 			Assert.False(World.unitActionPanel.activeSelf);
-
 			Tap(settler.unitHexData);
-			Assert.Same(settler, World.unitSelected);
-			Assert.Equal(Global.GameStateEnum.UnitSelected, Global.gameState);
+			Assert.True(World.unitSelected == settler && Global.gameState == Global.GameStateEnum.UnitSelected);
 			Assert.True(Shown("City") && Shown("Move") && Shown("Nothing") && Shown("Disband") && Shown("Cancel"));
 			Assert.False(Shown("Improve") || Shown("Defend") || Shown("Ok"));
-			Assert.Equal("Settler", Commands.Run("get UIUnitInfoHelper.txtUnitName.text"));
-			Assert.Equal("2 / 2", Commands.Run("get UIUnitInfoHelper.txtMp.text"));
+			Assert.Equal("Settler", World.unitInfoHelper.txtUnitName.text);
+			Assert.Equal("2 / 2", World.unitInfoHelper.txtMp.text);
 			// A second tap on the stack selects the worker: Improve, and no City.
 			Tap(settler.unitHexData);
 			Assert.Same(worker, World.unitSelected);
 			Assert.True(Shown("Improve") && !Shown("City"));
 
-			TestGame.Ok("call HexWorld.GoToNextUnit");
+			// Nothing gives the worker an order: the next unit without one is the settler, while GoToNextUnit takes any.
+			Click("Nothing");
 			Assert.Same(settler, World.unitSelected);
 			TestGame.Ok("call HexWorld.GoToNextUnit");
 			Assert.Same(worker, World.unitSelected);
-			// Nothing gives the worker an order, so the next unit without one is the settler, also from itself.
-			TestGame.Ok("click Nothing");
-			Assert.Same(settler, World.unitSelected);
 			TestGame.Ok("call HexWorld.GoToNextUnitWithoutAction");
 			Assert.Same(settler, World.unitSelected);
-			TestGame.Ok("click Cancel");
-			Assert.Null(World.unitSelected);
-			Assert.Equal(Global.GameStateEnum.World, Global.gameState);
-			Assert.False(World.unitActionPanel.activeSelf);
+			Click("Cancel");
+			Assert.True(World.unitSelected == null && Global.gameState == Global.GameStateEnum.World && !World.unitActionPanel.activeSelf);
 		}
 
 		[Fact]
-		public void AMoveFollowsItsPathAndGoesOnAtTheEndOfTheTurn()
+		public void AMoveFollowsItsPathGoesOnAtTheEndOfTheTurnAndRoadsAreCheaper()
 		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			Start();
 			HexData[] line = Line();
 			Unit warrior = Place(UnitTypeEnum.Warrior, line[0]);
 			Move(warrior, line[3], false);
-			Assert.True(World.unitPathObject.activeSelf);
 			Assert.Equal(3 * 6, World.unitPathObject.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
-			Assert.True(Shown("Ok") && Shown("Cancel") && !Shown("Move"));
-
+			Assert.True(World.unitPathObject.activeSelf && Shown("Ok") && Shown("Cancel") && !Shown("Move"));
 			// One point a hex: two steps, walked in Update.
-			TestGame.Ok("click Ok");
-			Assert.True(World.unitIsMoving);
-			Assert.Equal(0, warrior.currentMovePoints);
-			Assert.True(TestGame.RunUntil(() => !World.unitIsMoving));
-			Assert.Equal(line[2].worldPosition, warrior.position);
-			Assert.Contains(warrior, line[2].units);
-			Assert.Equal(UnitActionEnum.Move, warrior.currentAction);
+			Click("Ok");
+			Assert.True(World.unitIsMoving && warrior.currentMovePoints == 0);
+			Arrive();
+			Assert.True(line[2].units.Contains(warrior) && warrior.currentAction == UnitActionEnum.Move);
 			// The order goes on at the end of the next turn, with its move points.
 			EndTurn();
 			EndTurn();
-			Assert.Equal(line[3].worldPosition, warrior.position);
-			Assert.Equal(UnitActionEnum.None, warrior.currentAction);
-		}
+			Assert.True(line[3].units.Contains(warrior) && warrior.currentAction == UnitActionEnum.None);
 
-		[Fact]
-		public void RoadsMakeStepsCheaperAndAFastMoveIsDoneAtOnce()
-		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
-			HexData[] line = Line();
-			// Roads, then a railroad, as a worker's finished work lays them at the end of a turn.
-			World.PlaceUrbanImprovement(line[1].worldPosition, UrbanImprovementTypeEnum.Roads);
+			// Back on roads, then a railroad (as a worker's finished work lays them), in one go with bFastUnitMovement.
 			World.PlaceUrbanImprovement(line[2].worldPosition, UrbanImprovementTypeEnum.Roads);
-			World.PlaceUrbanImprovement(line[3].worldPosition, UrbanImprovementTypeEnum.Railroads);
-			Unit warrior = Place(UnitTypeEnum.Warrior, line[0]);
+			World.PlaceUrbanImprovement(line[1].worldPosition, UrbanImprovementTypeEnum.Roads);
+			World.PlaceUrbanImprovement(line[0].worldPosition, UrbanImprovementTypeEnum.Railroads);
 			TestGame.Ok("set HexWorld.bFastUnitMovement True");
-			Move(warrior, line[3]);
-			Assert.False(World.unitIsMoving);
-			Assert.Equal(line[3].worldPosition, warrior.position);
-			Assert.Contains(warrior, line[3].units);
+			Move(warrior, line[0], false);
+			Click("Ok");
+			Assert.True(!World.unitIsMoving && line[0].units.Contains(warrior));
 			Assert.Equal(2 - 2 / 3f - 1 / 10f, warrior.currentMovePoints, 3);
 		}
 
 		[Fact]
 		public void EnteringForeignLandAsksToDeclareWar()
 		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			Start();
 			HexData[] line = Line();
 			Player enemy = Global.players[1];
 			World.PlaceCity(World.HexToPixel3(line[2].worldPosition.x, line[2].worldPosition.y), line[2].worldPosition, CivilizationAgeEnum.Ancien, 1, "Foe", enemy);
 			Unit warrior = Place(UnitTypeEnum.Warrior, line[0]);
 			Move(warrior, line[1], false);
-			Assert.True(World.inputBoxObject.activeSelf);
-			Assert.Equal("Are you sure you want to declare war ?", Commands.Run("get UIInputBoxHelper.txtMessage.text"));
+			Assert.Equal("Are you sure you want to declare war ?", World.inputBoxHelper.txtMessage.text);
 			TestGame.Ok("click UIInputBoxHelper.btnNo");
-			Assert.Null(World.unitSelected);
-			Assert.NotEqual(DiplomacyTypeEnum.War, Human.GetDiplomacy(enemy));
+			Assert.True(World.unitSelected == null && Human.GetDiplomacy(enemy) != DiplomacyTypeEnum.War);
 
 			Move(warrior, line[1], false);
 			TestGame.Ok("click UIInputBoxHelper.btnYes");
@@ -181,20 +173,18 @@ namespace Game.Tests
 		[Fact]
 		public void ASettlerFoundsACityInItsPlace()
 		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			Start();
 			Unit settler = Human.units[0];
 			HexData hex = settler.unitHexData;
-			TestGame.Ok("click City");
-			City city = Assert.Single(Human.cities);
-			Assert.Same(city, hex.city);
+			Click("City");
+			City city = hex.city;
+			Assert.Equal(new[] { city }, Human.cities);
 			Assert.Equal(city.name, city.unityCityObject.GetComponentInChildren<CityUIHelper>().txtCityName.text);
 			Assert.All(World.GetHexDataInRadius(hex.worldPosition, 1), h => Assert.Same(city, h.territory));
 			Assert.Contains(city.buildings, b => b.type.type == BuildingTypeEnum.Palace);
-			Assert.Empty(Human.units);
-			Assert.Empty(hex.units);
+			Assert.True(Human.units.Count == 0 && hex.units.Count == 0);
 			Engine.RunFrame();
-			Assert.True(settler.unityMainObject == null);
-			Assert.Equal(Global.GameStateEnum.InCity, Global.gameState);
+			Assert.True(settler.unityMainObject == null && Global.gameState == Global.GameStateEnum.InCity);
 
 			// No other city within two hexes: a settler there is not offered City.
 			TestGame.Ok("call HexWorld.GoOutFromCity");
@@ -205,7 +195,7 @@ namespace Game.Tests
 		[Fact]
 		public void OrdersLastAndRestHealsAndDisbandAsks()
 		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			Start();
 			HexData hex = Human.units[0].unitHexData;
 			Unit[] w = Enumerable.Range(0, 4).Select(i => Place(UnitTypeEnum.Warrior, hex)).ToArray();
 			w[2].currentHitPoints = 4;
@@ -213,7 +203,7 @@ namespace Game.Tests
 			for (int i = 0; i < 4; i++)
 			{
 				World.SelectUnit(w[i]);
-				TestGame.Ok("click " + orders[i]);
+				Click(orders[i]);
 				Assert.Equal(orders[i], w[i].currentAction.ToString());
 				Assert.NotSame(w[i], World.unitSelected);
 			}
@@ -226,15 +216,14 @@ namespace Game.Tests
 			Assert.Equal(new[] { UnitActionEnum.Defend, UnitActionEnum.Alert, UnitActionEnum.Rest }, w.Take(3).Select(u => u.currentAction));
 
 			World.SelectUnit(w[3]);
-			TestGame.Ok("click Disband");
-			Assert.Equal("Are you sure you want to delete this unit ?", Commands.Run("get UIInputBoxHelper.txtMessage.text"));
+			Click("Disband");
+			Assert.Equal("Are you sure you want to delete this unit ?", World.inputBoxHelper.txtMessage.text);
 			TestGame.Ok("click UIInputBoxHelper.btnNo");
 			Assert.Contains(w[3], Human.units);
 			World.SelectUnit(w[3]);
-			TestGame.Ok("click Disband");
+			Click("Disband");
 			TestGame.Ok("click UIInputBoxHelper.btnYes");
-			Assert.DoesNotContain(w[3], Human.units);
-			Assert.DoesNotContain(w[3], hex.units);
+			Assert.False(Human.units.Contains(w[3]) || hex.units.Contains(w[3]));
 			Engine.RunFrame();
 			Assert.True(w[3].unityMainObject == null);
 		}
@@ -242,102 +231,91 @@ namespace Game.Tests
 		[Fact]
 		public void AWorkerBuildsARoadThatStandsAfterItsTurns()
 		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			Start();
 			HexData hex = Human.units[0].unitHexData;
 			Unit worker = Place(UnitTypeEnum.Worker, hex);
 			World.SelectUnit(worker);
-			TestGame.Ok("click Improve");
+			Click("Improve");
 			Assert.True(World.uiImprovementObject.activeSelf);
 			Func<UIButtonImprovementHelper[]> offered = () => World.uiImprovementHelper.lstImprovements.transform.Cast<Transform>().Select(t => t.GetComponent<UIButtonImprovementHelper>()).ToArray();
 			Assert.Contains("Roads", offered().Select(b => b.txtName.text));
 			TestGame.Ok("call HexWorld.CloseUIImprovements");
-			Assert.False(World.uiImprovementObject.activeSelf);
-			Assert.True(Shown("Improve"));
+			Assert.True(!World.uiImprovementObject.activeSelf && Shown("Improve"));
 
-			TestGame.Ok("click Improve");
+			Click("Improve");
 			offered().First(b => b.improvement.type == TerrainImprovementTypeEnum.Roads).GetComponent<Button>().onClick.Invoke();
 			Assert.False(World.uiImprovementObject.activeSelf);
 			World.SelectUnit(worker);
-			Assert.Equal("Improve : Roads 8", Commands.Run("get UIUnitInfoHelper.txtAction.text"));
+			Assert.Equal("Improve : Roads 8", World.unitInfoHelper.txtAction.text);
 			for (int turn = 0; turn < 8; turn++)
 				EndTurn();
-			Assert.Equal(UrbanImprovementTypeEnum.Roads, hex.urbanImprovement.type);
-			Assert.Equal(UnitActionEnum.None, worker.currentAction);
+			Assert.True(hex.urbanImprovement.type == UrbanImprovementTypeEnum.Roads && worker.currentAction == UnitActionEnum.None);
 			Assert.NotEmpty(World.urbanHelper.urbans[0].hexUrban.GetComponent<MeshFilter>().sharedMesh.vertices);
 			World.SelectUnit(worker);
-			TestGame.Ok("click Improve");
+			Click("Improve");
 			Assert.DoesNotContain("Roads", offered().Select(b => b.txtName.text));
 		}
 
 		[Fact]
 		public void ALandUnitBoardsAShipAndLeavesIt()
 		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
-			HexData land = null, sea = null, sea2 = null, land2 = null;
-			foreach (HexData h in World._hexes.Cast<HexData>().Where(Open))
-				foreach (HexData s in h.neighbors.Where(Sea))
-					foreach (HexData s2 in s.neighbors.Where(Sea))
-						if (land == null && s2.neighbors.FirstOrDefault(n => n != h && Open(n)) is HexData l2)
-							(land, sea, sea2, land2) = (h, s, s2, l2);
-			Unit warrior = Place(UnitTypeEnum.Warrior, land);
-			Unit ship = Place(UnitTypeEnum.Trireme, sea);
-			Move(warrior, sea);
-			Assert.True(TestGame.RunUntil(() => !World.unitIsMoving));
+			Start();
+			HexData[] c = Coast();
+			Unit guard = Place(UnitTypeEnum.Warrior, c[0]), warrior = Place(UnitTypeEnum.Warrior, c[0]);
+			Unit ship = Place(UnitTypeEnum.Trireme, c[1]);
+			Move(warrior, c[1]);
 			Assert.Same(ship, warrior.transportedInUnit);
 			Assert.Equal(new[] { warrior }, ship.transportedUnits);
-			Assert.Equal(new[] { ship }, sea.units);
+			Assert.Equal(new[] { ship }, c[1].units);
 
 			// The ship carries it; its info lists its cargo, whose button selects it.
-			Move(ship, sea2);
-			Assert.True(TestGame.RunUntil(() => !World.unitIsMoving));
-			Assert.Equal(sea2.worldPosition, warrior.position);
+			Move(ship, c[2]);
+			Assert.Equal(c[2].worldPosition, warrior.position);
 			Assert.False(warrior.unityMainObject.activeSelf);
 			EndTurn();
-			World.ClickAt(sea2.worldPosition);
+			World.ClickAt(c[2].worldPosition);
 			Assert.Same(ship, World.unitSelected);
 			World.unitInfoHelper.lstTransportedUnits.transform.GetChild(1).GetComponent<Button>().onClick.Invoke();
 			Assert.Same(warrior, World.unitSelected);
 			Assert.True(warrior.unityMainObject.activeSelf && !ship.unityMainObject.activeSelf);
-			Assert.True(Shown("Move") && !Shown("Defend"));
+			// A carried unit is offered Move, Nothing and Disband only, also after a warrior ashore showed Defend.
+			World.SelectUnit(guard);
+			TestGame.Ok("call HexWorld.GoToNextUnit");
+			Assert.True(World.unitSelected == warrior && Shown("Move") && !Shown("Defend"));
 
-			Move(warrior, land2);
-			Assert.True(TestGame.RunUntil(() => !World.unitIsMoving));
-			Assert.Null(warrior.transportedInUnit);
-			Assert.Empty(ship.transportedUnits);
-			Assert.Contains(warrior, land2.units);
-			Assert.True(ship.unityMainObject.activeSelf);
+			Move(warrior, c[3]);
+			Assert.True(warrior.transportedInUnit == null && ship.transportedUnits.Count == 0 && ship.unityMainObject.activeSelf);
+			Assert.Contains(warrior, c[3].units);
 		}
 
 		[Fact]
 		public void AnAirUnitFliesToACarrierOrToACity()
 		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
-			HexData home = Human.units[0].unitHexData;
-			TestGame.Ok("click City");
+			Start();
+			HexData[] coast = Coast();
+			HexData home = coast[0], sea = coast[2];
+			World.SelectUnit(Place(UnitTypeEnum.Settler, home));
+			Click("City");
 			TestGame.Ok("call HexWorld.GoOutFromCity");
-			HexData sea = World.GetHexDataInRadius(home.worldPosition, 8).First(h => Sea(h) && h.worldPosition.DistanceTo(home.worldPosition) > 1);
 			Unit fighter = Place(UnitTypeEnum.Fighter, home);
 			Unit carrier = Place(UnitTypeEnum.Carrier, sea);
 
 			// Move offers the carriers and cities in reach, marked on the map, with Cancel.
 			World.SelectUnit(fighter);
-			TestGame.Ok("click Move");
-			Assert.True(World.bEmbarkStart && World.hexTargetObject.activeSelf);
-			Assert.True(Shown("Cancel") && !Shown("Move"));
+			Click("Move");
+			Assert.True(World.bEmbarkStart && World.hexTargetObject.activeSelf && Shown("Cancel") && !Shown("Move"));
 			Assert.True(World.ClickAt(sea.worldPosition));
-			Assert.True(TestGame.RunUntil(() => !World.unitIsMoving));
+			Arrive();
 			Assert.Same(carrier, fighter.transportedInUnit);
 			Assert.Equal(0, fighter.currentMovePoints);
 
 			EndTurn();
 			World.SelectUnit(fighter);
-			TestGame.Ok("click Move");
+			Click("Move");
 			Assert.True(World.ClickAt(home.worldPosition));
-			Assert.True(TestGame.RunUntil(() => !World.unitIsMoving));
-			Assert.Null(fighter.transportedInUnit);
-			Assert.Empty(carrier.transportedUnits);
+			Arrive();
+			Assert.True(fighter.transportedInUnit == null && carrier.transportedUnits.Count == 0 && carrier.unityMainObject.activeSelf);
 			Assert.Contains(fighter, home.units);
-			Assert.True(carrier.unityMainObject.activeSelf);
 		}
 	}
 }
