@@ -44,12 +44,6 @@ namespace Game.Tests
 			city.unityCityObject.GetComponent<CityUIHelper>().btnCity.onClick.Invoke();
 		}
 
-		void EndTurn()
-		{
-			world.DoEndOfTurn();
-			Assert.True(TestGame.RunUntil(() => !world.isEndOfTurn));
-		}
-
 		/// <summary>A settler put on the nearest hex where one may found, selected by a tap, founds a second city.</summary>
 		City SecondCity()
 		{
@@ -94,7 +88,7 @@ namespace Game.Tests
 			screen.Close();
 
 			// An empty queue is notified at the end of the turn; the notice opens the city.
-			EndTurn();
+			TestGame.EndTurn();
 			Rows<UINotificationButton>(world.notificationHelper.gridNotification).First(n => n.type == NotificationTypeEnum.CityConstructionQueueEmpty).GoAndDelete();
 			Assert.Equal(Global.GameStateEnum.InCity, Global.gameState);
 			Assert.Equal(city, screen.citySelected);
@@ -132,7 +126,7 @@ namespace Game.Tests
 			screen.Close();
 			for (int i = 0; i < turns && city.units.Count == 0; i++)
 			{
-				EndTurn();
+				TestGame.EndTurn();
 			}
 			Unit warrior = Assert.Single(city.units);
 			Assert.Contains(warrior, city.cityHexData.units);
@@ -147,7 +141,7 @@ namespace Game.Tests
 			Pick("Warrior");
 			screen.StartConstruction();
 			screen.Close();
-			EndTurn();
+			TestGame.EndTurn();
 			OpenFromLabel();
 			Global.userPlayer.gold = 1000;
 			Pick("Warrior");

@@ -41,13 +41,6 @@ namespace Game.Tests
 			return ((Texture2D)World.miniMapHelper.miniMap.texture).GetPixel(p.x * 8 + p.y % 2 * 4 + 3, p.y * 6 + 3);
 		}
 
-		/// <summary>Ends the turn as its button does; each computer player takes at least 100 ms of real time.</summary>
-		static void EndTurn()
-		{
-			TestGame.Ok("call HexWorld.DoEndOfTurn");
-			Assert.True(TestGame.RunUntil(() => !World.isEndOfTurn, 200000));
-		}
-
 		[Fact]
 		public void NoticesLeadToTheirUnitOrCityAndClear()
 		{
@@ -57,7 +50,7 @@ namespace Game.Tests
 			Assert.False(World.notificationObject.activeSelf);
 
 			// The idle settler is noticed at the end of turn; the window opens, and switches.
-			EndTurn();
+			TestGame.EndTurn();
 			UINotificationButton idle = Assert.Single(grid.GetComponentsInChildren<UINotificationButton>());
 			Assert.Equal(NotificationTypeEnum.UnitNoAction, idle.type);
 			Assert.True(World.notificationObject.activeSelf);
@@ -81,7 +74,7 @@ namespace Game.Tests
 			// The new city's empty queue is noticed; its button opens the city and goes.
 			TestGame.Ok("call HexWorld.UnitAction_City");
 			TestGame.Ok("call HexWorld.GoOutFromCity");
-			EndTurn();
+			TestGame.EndTurn();
 			UINotificationButton queue = Assert.Single(grid.GetComponentsInChildren<UINotificationButton>());
 			Assert.Equal(NotificationTypeEnum.CityConstructionQueueEmpty, queue.type);
 			queue.GoAndDelete();

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using DalreLor.MyCiv;
+using DalreLor.Shared.Hex;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityPlayer;
@@ -32,11 +33,21 @@ namespace Game.Tests
 		}
 
 		/// <summary>Runs frames until the condition holds (at most max frames); true when it holds.</summary>
-		public static bool RunUntil(Func<bool> condition, int max = 3000)
+		public static bool RunUntil(Func<bool> condition, int max = 200000)
 		{
 			for (int i = 0; i < max && !condition(); i++)
 				Engine.RunFrame();
 			return condition();
+		}
+
+		/// <summary>
+		/// Ends the turn as the button does and runs frames until it is over (each AI player's turn lasts at least
+		/// 100 ms of real time, so the number of frames varies).
+		/// </summary>
+		public static void EndTurn()
+		{
+			Ok("call HexWorld.DoEndOfTurn");
+			Assert.True(RunUntil(() => HexWorld.instance == null || !HexWorld.instance.isEndOfTurn));
 		}
 
 		/// <summary>Runs a player command and checks that it answered "ok".</summary>

@@ -17,17 +17,6 @@ namespace Game.Tests
 	/// </summary>
 	public class TurnTests
 	{
-		/// <summary>
-		/// Ends the turn as the button does and runs the animated end of turn to its close. Each computer player takes
-		/// at least 100 ms of clock time, which can be thousands of the stand-in's frames.
-		/// </summary>
-		static void EndTurn()
-		{
-			TestGame.Ok("call HexWorld.DoEndOfTurn");
-			Assert.True(HexWorld.instance.isEndOfTurn);
-			Assert.True(TestGame.RunUntil(() => HexWorld.instance == null || !HexWorld.instance.isEndOfTurn, 200000));
-		}
-
 		[Fact]
 		public void TurnsLetTheAIsFoundBuildAndMoveThenAutosave()
 		{
@@ -39,7 +28,7 @@ namespace Game.Tests
 			bool constructing = false;
 			for (int turn = 2; turn <= 10; turn++)
 			{
-				EndTurn();
+				TestGame.EndTurn();
 				Assert.Equal(HexWorld.instance.translationManager.GetTranslation("TURN") + " : " + turn, Commands.Run("get HexWorld.txtTurn.text"));
 				constructing |= Global.players.Skip(1).SelectMany(p => p.cities).Any(c => c.constructType != ConstructTypeEnum.None);
 			}
@@ -71,7 +60,7 @@ namespace Game.Tests
 			TestGame.NewGame("call UIMainMenu.SetNumAI 2");
 			Player beaten = Global.players[2];
 			HexWorld.instance.DeleteUnit(beaten.units[0]);
-			EndTurn();
+			TestGame.EndTurn();
 			Assert.Equal(2, Global.players.Count);
 			Assert.DoesNotContain(beaten, Global.players);
 			Assert.DoesNotContain(Global.userPlayer.diplomacy, d => d.player == beaten);
@@ -81,7 +70,7 @@ namespace Game.Tests
 			TestGame.Ok("call HexWorld.UnitAction_Disband");
 			TestGame.Ok("click UIInputBoxHelper.btnYes");
 			Assert.Empty(Global.userPlayer.units);
-			EndTurn();
+			TestGame.EndTurn();
 			Assert.True(TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && UnityEngine.Object.FindObjectOfType<UIMainMenu>() != null, 10));
 			Assert.Empty(Global.players);
 		}
@@ -90,7 +79,7 @@ namespace Game.Tests
 		public void QuitGameShowsTheMenuAndTheNextGameStartsAfresh()
 		{
 			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
-			EndTurn();
+			TestGame.EndTurn();
 			TestGame.Ok("call HexWorld.QuitGame");
 			Engine.RunFrames(3);
 			Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);

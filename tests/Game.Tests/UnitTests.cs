@@ -64,8 +64,8 @@ namespace Game.Tests
 		{
 			TestGame.RunUntil(() => Commands.Run("get WorldCamera/CameraHelper._isMoving") == "False");
 			Engine.RunFrame();
-			// 5 units into the hex: the start's glide may leave its centre at the screen's bottom edge.
-			Vector3 at = Camera.main.WorldToScreenPoint(World.HexToPixel3(hex.worldPosition.x, hex.worldPosition.y) + Vector3.forward * 5);
+			// 5 units into the hex: the start's glide may leave its centre at the screen's bottom edge; 2 right of it, as a finger lands.
+			Vector3 at = Camera.main.WorldToScreenPoint(World.HexToPixel3(hex.worldPosition.x, hex.worldPosition.y) + new Vector3(2, 0, 5));
 			TestGame.Ok("tap " + at.x + " " + at.y);
 		}
 
@@ -84,12 +84,6 @@ namespace Game.Tests
 
 		static void Start() => TestGame.NewGame("call UIMainMenu.SetNumAI 1");
 		static void Arrive() => Assert.True(TestGame.RunUntil(() => !World.unitIsMoving));
-
-		static void EndTurn()
-		{
-			TestGame.Ok("call HexWorld.DoEndOfTurn");
-			Assert.True(TestGame.RunUntil(() => !World.isEndOfTurn));
-		}
 
 		[Fact]
 		public void ATapSelectsAUnitAndShowsTheActionsItCanTake()
@@ -136,8 +130,8 @@ namespace Game.Tests
 			Arrive();
 			Assert.True(line[2].units.Contains(warrior) && warrior.currentAction == UnitActionEnum.Move);
 			// The order goes on at the end of the next turn, with its move points.
-			EndTurn();
-			EndTurn();
+			TestGame.EndTurn();
+			TestGame.EndTurn();
 			Assert.True(line[3].units.Contains(warrior) && warrior.currentAction == UnitActionEnum.None);
 
 			// Back on roads, then a railroad (as a worker's finished work lays them), in one go with bFastUnitMovement.
@@ -208,10 +202,10 @@ namespace Game.Tests
 				Assert.NotSame(w[i], World.unitSelected);
 			}
 			// Nothing lasts a turn; Rest heals from its second turn on, 1 a turn outside its own land.
-			EndTurn();
+			TestGame.EndTurn();
 			Assert.Equal(UnitActionEnum.None, w[3].currentAction);
 			Assert.Equal(4, w[2].currentHitPoints);
-			EndTurn();
+			TestGame.EndTurn();
 			Assert.Equal(5, w[2].currentHitPoints);
 			Assert.Equal(new[] { UnitActionEnum.Defend, UnitActionEnum.Alert, UnitActionEnum.Rest }, w.Take(3).Select(u => u.currentAction));
 
@@ -248,7 +242,7 @@ namespace Game.Tests
 			World.SelectUnit(worker);
 			Assert.Equal("Improve : Roads 8", World.unitInfoHelper.txtAction.text);
 			for (int turn = 0; turn < 8; turn++)
-				EndTurn();
+				TestGame.EndTurn();
 			Assert.True(hex.urbanImprovement.type == UrbanImprovementTypeEnum.Roads && worker.currentAction == UnitActionEnum.None);
 			Assert.NotEmpty(World.urbanHelper.urbans[0].hexUrban.GetComponent<MeshFilter>().sharedMesh.vertices);
 			World.SelectUnit(worker);
@@ -272,7 +266,7 @@ namespace Game.Tests
 			Move(ship, c[2]);
 			Assert.Equal(c[2].worldPosition, warrior.position);
 			Assert.False(warrior.unityMainObject.activeSelf);
-			EndTurn();
+			TestGame.EndTurn();
 			World.ClickAt(c[2].worldPosition);
 			Assert.Same(ship, World.unitSelected);
 			World.unitInfoHelper.lstTransportedUnits.transform.GetChild(1).GetComponent<Button>().onClick.Invoke();
@@ -309,7 +303,7 @@ namespace Game.Tests
 			Assert.Same(carrier, fighter.transportedInUnit);
 			Assert.Equal(0, fighter.currentMovePoints);
 
-			EndTurn();
+			TestGame.EndTurn();
 			World.SelectUnit(fighter);
 			Click("Move");
 			Assert.True(World.ClickAt(home.worldPosition));
