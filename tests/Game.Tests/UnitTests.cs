@@ -187,6 +187,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheCircularMenuAppliesAnActionThroughItsObject()
+		{
+			Start();
+			HexData hex = Human.units[0].unitHexData;
+			World.ApplyUnitAction("City");
+			Assert.Equal(new[] { hex.city }, Human.cities);
+		}
+
+		[Fact]
 		public void OrdersLastAndRestHealsAndDisbandAsks()
 		{
 			Start();

@@ -233,6 +233,8 @@ namespace UnityEngine
 				case JsonValueKind.String:
 					if (t.IsEnum)
 						return Enum.Parse(t, e.GetString(), true);
+					if (t == typeof(GameObject))
+						return GameObject.Find(e.GetString()); // a reference to a scene object, by its name
 					return t == typeof(string) || t == typeof(object) ? e.GetString() : Convert.ChangeType(e.GetString(), t, CultureInfo.InvariantCulture);
 				case JsonValueKind.Number:
 					if (t.IsEnum)
