@@ -7,9 +7,6 @@ namespace DalreLor.Shared.Game
 	{
 		Ancien,
 		Classical,
-		Medieval,
-		Renaissance,
-		Industrial,
-		Modern
+		Medieval
 	}
 }

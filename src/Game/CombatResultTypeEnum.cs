@@ -5,10 +5,6 @@ namespace DalreLor.Shared.Game
 	/// </summary>
 	public enum CombatResultTypeEnum
 	{
-		None,
-		AttackerWins,
-		DefenderWins,
-		BothDestroyed,
-		CityCaptured
+		None
 	}
 }

@@ -7,9 +7,7 @@ namespace DalreLor.Shared.Game
 	{
 		None,
 		Small,
-		Medium,
 		Big,
-		Fire,
 		Nuclear
 	}
 }

@@ -5,10 +5,6 @@ namespace DalreLor.Shared.Game
 	/// </summary>
 	public enum PlayerActionTypeEnum
 	{
-		None,
-		DeclareWar,
-		ProposePeace,
-		ProposeAlliance,
-		Trade
+		None
 	}
 }

@@ -5,7 +5,6 @@ namespace DalreLor.Shared.Game
 	/// </summary>
 	public enum RaceTypeEnum
 	{
-		None,
-		Human
+		None
 	}
 }

@@ -7,31 +7,10 @@ namespace DalreLor.Shared.Game
 	{
 		None,
 		Horse,
-		Iron,
 		Coal,
-		Oil,
 		Aluminium,
 		Uranium,
 		Stone,
-		Marble,
-		Wheat,
-		Cattle,
-		Sheep,
-		Deer,
-		Fish,
-		Whales,
-		Gold,
-		Silver,
-		Gems,
-		Wine,
-		Cotton,
-		Silk,
-		Spices,
-		Sugar,
-		Furs,
-		Ivory,
-		Dyes,
-		Incense,
-		Pearls
+		Marble
 	}
 }

@@ -11,20 +11,6 @@ namespace DalreLor.Shared.Game
 		AnimalHusbandry,
 		Archery,
 		Mining,
-		Sailing,
-		Calendar,
-		Writing,
-		Trapping,
-		TheWheel,
-		Masonry,
-		BronzeWorking,
-		HorsebackRiding,
-		Mathematics,
-		Monarchy,
-		IronWorking,
-		Philosophy,
-		Currency,
-		Construction,
-		Literature
+		Writing
 	}
 }

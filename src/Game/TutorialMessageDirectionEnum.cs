@@ -7,7 +7,6 @@ namespace DalreLor.Shared.Game
 	{
 		Up,
 		Down,
-		Left,
-		Right
+		Left
 	}
 }

@@ -9,8 +9,6 @@ namespace DalreLor.Shared.Game
 		Civilian,
 		Melee,
 		Ranged,
-		Mounted,
-		Siege,
 		Fighter,
 		Bomb
 	}

@@ -6,13 +6,6 @@ namespace DalreLor.Shared.Game
 	public enum WeaponTypeEnum
 	{
 		None,
-		Arrow,
-		Stone,
-		Bullet,
-		Cannonball,
-		Shell,
-		Torpedo,
-		Bomb,
-		Missile
+		Arrow
 	}
 }

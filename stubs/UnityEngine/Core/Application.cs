@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
 		IPhonePlayer = 8,
 		Android = 11,
 		LinuxPlayer = 13
@@ -19,8 +17,7 @@ namespace UnityEngine
 		French = 14,
 		German = 15,
 		Russian = 30,
-		Spanish = 34,
-		Unknown = 42
+		Spanish = 34
 	}
 
 	public static class Application

@@ -27,7 +27,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		/// <summary>Vertical field of view in degrees.</summary>
-		public float fieldOfView { get; set; } = 60f;
+		public float fieldOfView { get; } = 60f;
 
 		/// <summary>The first enabled camera on an active object.</summary>
 		public static Camera main

@@ -1,7 +1,4 @@
 // Stand-in for UnityEngine.Component and UnityEngine.Behaviour: the parts attached to a GameObject.
-using System;
-using System.Linq;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -29,39 +26,14 @@ namespace UnityEngine
 			return gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return gameObject.GetComponent(type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return gameObject.GetComponents<T>();
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			return gameObject.GetComponentInChildren<T>();
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			return gameObject.GetComponentInChildren<T>(includeInactive);
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return gameObject.GetComponentsInChildren<T>();
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
-			return gameObject.GetComponentsInChildren<T>(includeInactive);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			gameObject.SendMessage(methodName);
 		}
 
 		/// <summary>Removes the component from its object now (a Transform goes with its object).</summary>

@@ -8,17 +8,11 @@ namespace UnityEngine
 		Began = 0,
 		Moved = 1,
 		Stationary = 2,
-		Ended = 3,
-		Canceled = 4
+		Ended = 3
 	}
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
-		Escape = 27,
 		Space = 32
 	}
 
@@ -46,11 +40,6 @@ namespace UnityEngine
 			get { return current.Length; }
 		}
 
-		public static Touch[] touches
-		{
-			get { return (Touch[])current.Clone(); }
-		}
-
 		public static Touch GetTouch(int index)
 		{
 			return current[index];
@@ -58,11 +47,6 @@ namespace UnityEngine
 
 		/// <summary>Whether the key was pressed this frame.</summary>
 		public static bool GetKeyDown(KeyCode key)
-		{
-			return keys.Contains(key);
-		}
-
-		public static bool GetKey(KeyCode key)
 		{
 			return keys.Contains(key);
 		}

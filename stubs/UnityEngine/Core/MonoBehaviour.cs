@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.MonoBehaviour: the base of the game's scripts, with coroutines.
 using System.Collections;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -24,26 +23,6 @@ namespace UnityEngine
 			if (!c.done)
 				Engine.coroutines.Add(c);
 			return c;
-		}
-
-		/// <summary>Stops a coroutine started by this behaviour.</summary>
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null && routine.owner == this)
-				routine.done = true;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this && c.stack.Contains(routine)))
-				c.done = true;
-		}
-
-		/// <summary>Stops every coroutine of this behaviour.</summary>
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this))
-				c.done = true;
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Object: the base of everything the engine owns (objects, components, assets).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine

@@ -1,13 +1,10 @@
 // Stand-in for UnityEngine physics (Physics, RaycastHit, Rigidbody, Collision): rays hit the ground plane y = 0, bodies fall under gravity.
-using System;
-
 namespace UnityEngine
 {
 	/// <summary>Where a ray met the ground.</summary>
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
-		public float distance { get; set; }
 	}
 
 	/// <summary>Contact information passed to collision messages.</summary>
@@ -18,7 +15,7 @@ namespace UnityEngine
 	public static class Physics
 	{
 		/// <summary>The acceleration applied to rigidbodies.</summary>
-		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+		public static Vector3 gravity { get; } = new Vector3(0, -9.81f, 0);
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
@@ -36,7 +33,6 @@ namespace UnityEngine
 			if (t > maxDistance)
 				return false;
 			hitInfo.point = new Vector3(o.x + d.x * t, 0, o.z + d.z * t);
-			hitInfo.distance = t;
 			return true;
 		}
 	}
@@ -45,7 +41,7 @@ namespace UnityEngine
 	{
 		public Vector3 velocity { get; set; }
 
-		public bool useGravity { get; set; } = true;
+		public bool useGravity { get; } = true;
 
 		/// <summary>One frame of motion.</summary>
 		internal void Step(float dt)

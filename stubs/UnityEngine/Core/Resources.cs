@@ -42,11 +42,6 @@ namespace UnityEngine
 			return file == null ? null : Read(file);
 		}
 
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path) as T;
-		}
-
 		/// <summary>Every asset in the folder under Resources.</summary>
 		public static Object[] LoadAll(string path)
 		{

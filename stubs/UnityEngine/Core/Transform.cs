@@ -7,8 +7,7 @@ namespace UnityEngine
 {
 	public enum Space
 	{
-		World = 0,
-		Self = 1
+		World = 0
 	}
 
 	public class Transform : Component, IEnumerable
@@ -48,13 +47,6 @@ namespace UnityEngine
 			set { localRotation = _parent == null ? value : Mul(Inverse(_parent.rotation), Normalize(value)); }
 		}
 
-		/// <summary>World rotation as Euler angles in degrees.</summary>
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		/// <summary>The parent; setting it keeps the world position.</summary>
 		public Transform parent
 		{
@@ -90,11 +82,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public void SetParent(Transform p)
-		{
-			SetParent(p, true);
-		}
-
 		/// <summary>Moves the transform under p; with worldPositionStays the world position, rotation and scale are kept.</summary>
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
@@ -127,10 +114,10 @@ namespace UnityEngine
 			get { return _parent == null ? localScale : Mul(_parent.lossyScale, localScale); }
 		}
 
-		/// <summary>Moves the transform by v, along world axes or its own.</summary>
+		/// <summary>Moves the transform by v along the world axes.</summary>
 		public void Translate(Vector3 v, Space relativeTo)
 		{
-			position = position + (relativeTo == Space.World ? v : Rotate(rotation, v));
+			position = position + v;
 		}
 
 		/// <summary>Turns the transform so its forward axis points at the world point.</summary>

@@ -20,7 +20,6 @@ namespace UnityEngine.EventSystems
 					_current = Object.FindObjectOfType<EventSystem>() ?? new GameObject("EventSystem").AddComponent<EventSystem>();
 				return _current;
 			}
-			set { _current = value; }
 		}
 
 		/// <summary>False: no UI is drawn, so the mouse is never over a UI object.</summary>

@@ -14,9 +14,6 @@ namespace UnityEngine.Events
 	{
 		[NonSerialized]
 		internal List<Delegate> listeners = new List<Delegate>();
-
-		/// <summary>Removes every listener.</summary>
-		public void RemoveAllListeners() { listeners.Clear(); }
 	}
 
 	/// <summary>An event without arguments.</summary>
@@ -40,7 +37,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 
 		/// <summary>Calls every listener with arg0.</summary>
 		public void Invoke(T0 arg0)

@@ -34,15 +34,6 @@ namespace UnityEngine
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(h));
 		}
 
-		/// <summary>The inverse rotation.</summary>
-		public static Quaternion Inverse(Quaternion q)
-		{
-			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
-			if (n < 1e-12f)
-				return identity;
-			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
-		}
-
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
 		/// <summary>Rotation whose forward (z) axis points along forward, with y as close to upwards as possible.</summary>
@@ -169,8 +160,6 @@ namespace UnityEngine
 		public float m20, m21, m22, m23;
 		public float m30, m31, m32, m33;
 
-		public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
-
 		/// <summary>Element at row r, column c.</summary>
 		public float this[int r, int c]
 		{
@@ -196,18 +185,6 @@ namespace UnityEngine
 					default: throw new IndexOutOfRangeException();
 				}
 			}
-		}
-
-		/// <summary>Translation, rotation and scale: a point is scaled, then rotated, then moved.</summary>
-		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			Vector3 cx = q * new Vector3(s.x, 0f, 0f), cy = q * new Vector3(0f, s.y, 0f), cz = q * new Vector3(0f, 0f, s.z);
-			Matrix4x4 m = identity;
-			m.m00 = cx.x; m.m10 = cx.y; m.m20 = cx.z;
-			m.m01 = cy.x; m.m11 = cy.y; m.m21 = cy.z;
-			m.m02 = cz.x; m.m12 = cz.y; m.m22 = cz.z;
-			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
-			return m;
 		}
 
 		/// <summary>The inverse matrix (Gauss-Jordan; zero matrix if singular).</summary>
@@ -252,14 +229,6 @@ namespace UnityEngine
 						m[r, c] = (float)a[r, c + 4];
 				return m;
 			}
-		}
-
-		/// <summary>Transforms a point (with the projective divide).</summary>
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			Vector3 v = MultiplyPoint3x4(p);
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			return w != 0f && w != 1f ? v / w : v;
 		}
 
 		/// <summary>Transforms a point by the affine part.</summary>

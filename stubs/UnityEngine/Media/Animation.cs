@@ -1,21 +1,14 @@
-// Stand-in for Unity's Animator, legacy Animation and AnimationClip: nothing is animated; they keep their state (parameters, what plays).
-using System.Collections.Generic;
-
+// Stand-in for Unity's Animator, legacy Animation and AnimationClip: nothing is animated; Animation keeps what plays.
 namespace UnityEngine
 {
 	/// <summary>An animation asset, known by name.</summary>
 	public sealed class AnimationClip : Object
 	{
-		/// <summary>Length in seconds.</summary>
-		public float length { get; set; }
 	}
 
 	/// <summary>Drives an animation state machine through named parameters.</summary>
 	public class Animator : Behaviour
 	{
-		/// <summary>Ids of the bool parameters that are true (a list, so Instantiate copies it).</summary>
-		List<int> trueBools = new List<int>();
-
 		/// <summary>The parameter id of a name (its CRC-32).</summary>
 		public static int StringToHash(string name)
 		{
@@ -29,14 +22,7 @@ namespace UnityEngine
 			return (int)~crc;
 		}
 
-		public void SetBool(int id, bool value)
-		{
-			trueBools.Remove(id);
-			if (value)
-				trueBools.Add(id);
-		}
-
-		public bool GetBool(int id) { return trueBools.Contains(id); }
+		public void SetBool(int id, bool value) { }
 	}
 
 	/// <summary>Legacy animation player: Play runs the named animation until the frame ends, as no clip data is kept.</summary>

@@ -8,7 +8,7 @@ namespace UnityEngine
 		float _start;
 
 		/// <summary>Seconds a played system runs before it stops (Unity's default, 5).</summary>
-		public float duration { get; set; } = 5f;
+		public float duration { get; } = 5f;
 		/// <summary>Initial size of new particles.</summary>
 		public float startSize { get; set; } = 1f;
 
@@ -20,7 +20,5 @@ namespace UnityEngine
 			_playing = true;
 			_start = Time.time;
 		}
-
-		public void Stop() { _playing = false; }
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for Unity's Mesh and CombineInstance: mesh data arrays with real normal, bounds and combine operations.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,7 +30,7 @@ namespace UnityEngine
 		public int[] triangles { get { return Copy(_triangles); } set { _triangles = Copy(value); } }
 		public int vertexCount { get { return _vertices.Length; } }
 		/// <summary>Local-space box around the vertices.</summary>
-		public Bounds bounds { get { return _bounds; } set { _bounds = value; } }
+		public Bounds bounds { get { return _bounds; } }
 
 		/// <summary>Sets bounds to the box around the vertices.</summary>
 		public void RecalculateBounds()

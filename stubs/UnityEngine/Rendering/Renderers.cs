@@ -5,9 +5,7 @@ namespace UnityEngine.Rendering
 	public enum ShadowCastingMode
 	{
 		Off = 0,
-		On = 1,
-		TwoSided = 2,
-		ShadowsOnly = 3
+		On = 1
 	}
 }
 
@@ -65,9 +63,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material _material;
-		bool _enabled = true;
 
-		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 		public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
 		public bool receiveShadows { get; set; } = true;
 
@@ -82,23 +78,6 @@ namespace UnityEngine
 			}
 			set { _material = value; }
 		}
-
-		/// <summary>This renderer's own copy of its material (made on first use, as in Unity).</summary>
-		public Material material
-		{
-			get
-			{
-				if (!_ownMaterial && sharedMaterial != null)
-				{
-					_material = new Material(sharedMaterial);
-					_ownMaterial = true;
-				}
-				return _material;
-			}
-			set { _material = value; _ownMaterial = true; }
-		}
-
-		bool _ownMaterial;
 
 		/// <summary>The mesh whose bounds this renderer reports (null if none).</summary>
 		protected virtual Mesh BoundsMesh
@@ -148,7 +127,6 @@ namespace UnityEngine
 					_mesh = MeshFilter.PlaceholderCube();
 				return _mesh;
 			}
-			set { _mesh = value; }
 		}
 
 		protected override Mesh BoundsMesh { get { return sharedMesh; } }

@@ -7,7 +7,6 @@ namespace UnityEngine
 	/// <summary>A shader, known by name only.</summary>
 	public sealed class Shader : Object
 	{
-		public Shader() { }
 	}
 
 	/// <summary>A shader and the property values set on it.</summary>
@@ -39,29 +38,23 @@ namespace UnityEngine
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
 		public void SetFloat(string name, float value) { floats[name] = value; }
-		public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
 		public void SetColor(string name, Color value) { colors[name] = value; }
 		public Color GetColor(string name) { Color v; return colors.TryGetValue(name, out v) ? v : Color.white; }
 		public void SetTexture(string name, Texture value) { textures[name] = value; }
 		public Texture GetTexture(string name) { Texture v; return textures.TryGetValue(name, out v) ? v : null; }
 		public void SetTextureOffset(string name, Vector2 value) { offsets[name] = value; }
-		public Vector2 GetTextureOffset(string name) { Vector2 v; return offsets.TryGetValue(name, out v) ? v : Vector2.zero; }
 	}
 
-	/// <summary>Pixel formats of Texture2D (only the size of a pixel matters here).</summary>
+	/// <summary>Pixel formats of Texture2D (not kept here).</summary>
 	public enum TextureFormat
 	{
 		Alpha8 = 1,
-		RGB24 = 3,
-		RGBA32 = 4,
-		ARGB32 = 5
+		RGBA32 = 4
 	}
 
-	/// <summary>Base of textures: a width and a height.</summary>
+	/// <summary>Base of textures.</summary>
 	public class Texture : Object
 	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
 	}
 
 	/// <summary>A 2D texture with a readable pixel store (row 0 at the bottom, as in Unity).</summary>
@@ -71,7 +64,7 @@ namespace UnityEngine
 		Color32[] pixels;
 
 		/// <summary>A blank 0 x 0 texture (a placeholder asset).</summary>
-		public Texture2D() { format = TextureFormat.RGBA32; }
+		public Texture2D() { }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height, format, mipChain, false) { }
 
@@ -79,12 +72,10 @@ namespace UnityEngine
 		{
 			w = Math.Max(0, width);
 			h = Math.Max(0, height);
-			this.format = format;
 		}
 
-		public TextureFormat format { get; private set; }
-		public override int width { get { return w; } set { Reinitialize(value, h); } }
-		public override int height { get { return h; } set { Reinitialize(w, value); } }
+		public int width { get { return w; } }
+		public int height { get { return h; } }
 
 		void Reinitialize(int width, int height)
 		{
@@ -204,15 +195,13 @@ namespace UnityEngine
 	{
 		public Sprite() { }
 
-		/// <summary>The texture the sprite is cut from.</summary>
-		public Texture2D texture { get; set; }
 		/// <summary>The sprite's rectangle in the texture, in pixels.</summary>
 		public Rect rect { get; set; }
 
-		/// <summary>A sprite showing rect (pixels) of texture; the pivot is not kept.</summary>
+		/// <summary>A sprite showing rect (pixels) of texture; the texture and pivot are not kept.</summary>
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect };
+			return new Sprite { rect = rect };
 		}
 	}
 }

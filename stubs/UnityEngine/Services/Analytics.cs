@@ -6,14 +6,7 @@ namespace UnityEngine.Analytics
 	/// <summary>Outcome of sending an analytics event.</summary>
 	public enum AnalyticsResult
 	{
-		Ok,
-		NotInitialized,
-		AnalyticsDisabled,
-		TooManyItems,
-		SizeLimitReached,
-		TooManyRequests,
-		InvalidData,
-		UnsupportedPlatform
+		Ok
 	}
 
 	/// <summary>Sends custom analytics events.</summary>

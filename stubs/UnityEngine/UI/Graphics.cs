@@ -27,7 +27,6 @@ namespace UnityEngine.UI
 
 		/// <summary>The shown string.</summary>
 		public virtual string text { get { return _text; } set { _text = value ?? ""; } }
-		public int fontSize { get; set; } = 14;
 	}
 
 	/// <summary>A UI image showing a sprite.</summary>

@@ -44,7 +44,7 @@ namespace UnityEngine.UI
 		ButtonClickedEvent _onClick = new ButtonClickedEvent();
 
 		/// <summary>Raised when the button is clicked.</summary>
-		public ButtonClickedEvent onClick { get { return _onClick; } set { _onClick = value; } }
+		public ButtonClickedEvent onClick { get { return _onClick; } }
 	}
 
 	/// <summary>A slider between minValue and maxValue.</summary>
@@ -57,7 +57,7 @@ namespace UnityEngine.UI
 
 		float _value, _min, _max = 1f;
 
-		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+		public SliderEvent onValueChanged { get; } = new SliderEvent();
 		public float minValue { get { return _min; } set { _min = value; Set(_value); } }
 		public float maxValue { get { return _max; } set { _max = value; Set(_value); } }
 
@@ -85,7 +85,7 @@ namespace UnityEngine.UI
 		bool _isOn = true;
 		ToggleGroup _group;
 
-		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+		public ToggleEvent onValueChanged { get; } = new ToggleEvent();
 
 		/// <summary>The group in which only one toggle is on.</summary>
 		public ToggleGroup group
@@ -144,13 +144,12 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>A scroll bar: handle size and position, both in [0, 1].</summary>
+	/// <summary>A scroll bar: its handle size, in [0, 1].</summary>
 	public class Scrollbar : Selectable
 	{
-		float _size = 0.2f, _value;
+		float _size = 0.2f;
 
-		public float size { get { return _size; } set { _size = Mathf.Clamp01(value); } }
-		public float value { get { return _value; } set { _value = Mathf.Clamp01(value); } }
+		public float size { get { return _size; } }
 	}
 
 	/// <summary>A text entry field.</summary>
@@ -175,7 +174,6 @@ namespace UnityEngine.UI
 				}
 				return _placeholder;
 			}
-			set { _placeholder = value; }
 		}
 	}
 }
