@@ -118,7 +118,8 @@ namespace Game.Tests
 		[Fact]
 		public void AMoveFollowsItsPathGoesOnAtTheEndOfTheTurnAndRoadsAreCheaper()
 		{
-			Start();
+			// No computer player: meeting one opens diplomacy, which stops the move.
+			TestGame.NewGame("call UIMainMenu.SetNumAI 0");
 			HexData[] line = Line();
 			Unit warrior = Place(UnitTypeEnum.Warrior, line[0]);
 			Move(warrior, line[3], false);
