@@ -121,11 +121,15 @@ namespace Game.Tests
 		public void ACaravanOpensATradeRouteThatPaysBothCities()
 		{
 			// Two cities of the user 4 hexes apart on wide land, the second of size 6 on fertile land, placed with PlaceCity.
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			// Some random maps have no such land: a new game is started until one has.
+			HexData site = null, centre = null;
+			for (int tries = 0; centre == null && tries < 10; tries++)
+			{
+				TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+				centre = Enumerable.Cast<HexData>(World._hexes).FirstOrDefault(h => Fertile(h) && Land(h.worldPosition, 5).Count > 85
+					&& (site = Land(h.worldPosition, 4).Find(s => s.worldPosition.DistanceTo(h.worldPosition) == 4 && Land(s.worldPosition, 1).FindAll(Fertile).Count == 7)) != null);
+			}
 			Player user = Global.userPlayer;
-			HexData site = null;
-			HexData centre = Enumerable.Cast<HexData>(World._hexes).First(h => Fertile(h) && Land(h.worldPosition, 5).Count > 85
-				&& (site = Land(h.worldPosition, 4).Find(s => s.worldPosition.DistanceTo(h.worldPosition) == 4 && Land(s.worldPosition, 1).FindAll(Fertile).Count == 7)) != null);
 			HexPoint at = centre.worldPosition;
 			City home = Found(centre, user);
 			City other = Found(site, user, 6);

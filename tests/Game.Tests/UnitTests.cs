@@ -13,7 +13,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The unit jobs in a game with one computer player, through the handlers a tap or a button calls. Units the start does not
+	/// The unit jobs in a game, through the handlers a tap or a button calls. Units the start does not
 	/// give (worker, warriors, ship, fighter, carrier) are put on the map for the human by HexWorld.PlaceUnit, as the debug start does.
 	/// </summary>
 	public class UnitTests
@@ -82,7 +82,8 @@ namespace Game.Tests
 			}
 		}
 
-		static void Start() => TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+		/// <summary>A new game without computer players: meeting one opens diplomacy, which stops a move.</summary>
+		static void Start() => TestGame.NewGame("call UIMainMenu.SetNumAI 0");
 		static void Arrive() => Assert.True(TestGame.RunUntil(() => !World.unitIsMoving));
 
 		[Fact]
@@ -118,8 +119,7 @@ namespace Game.Tests
 		[Fact]
 		public void AMoveFollowsItsPathGoesOnAtTheEndOfTheTurnAndRoadsAreCheaper()
 		{
-			// No computer player: meeting one opens diplomacy, which stops the move.
-			TestGame.NewGame("call UIMainMenu.SetNumAI 0");
+			Start();
 			HexData[] line = Line();
 			Unit warrior = Place(UnitTypeEnum.Warrior, line[0]);
 			Move(warrior, line[3], false);
@@ -149,7 +149,7 @@ namespace Game.Tests
 		[Fact]
 		public void EnteringForeignLandAsksToDeclareWar()
 		{
-			Start();
+			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
 			HexData[] line = Line();
 			Player enemy = Global.players[1];
 			World.PlaceCity(World.HexToPixel3(line[2].worldPosition.x, line[2].worldPosition.y), line[2].worldPosition, CivilizationAgeEnum.Ancien, 1, "Foe", enemy);
