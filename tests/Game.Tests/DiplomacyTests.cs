@@ -46,12 +46,17 @@ namespace Game.Tests
 		[Fact]
 		public void MeetingAnotherPlayerOpensDiplomacyAndListsThePlayer()
 		{
-			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+			// A settler starting with no free land beside it (some random maps) cannot walk: a new game is started then.
+			HexData step = null, post = null;
+			for (int tries = 0; post == null && tries < 10; tries++)
+			{
+				TestGame.NewGame("call UIMainMenu.SetNumAI 1");
+				step = Land(Global.userPlayer.units[0].position, 1).FirstOrDefault();
+				post = step == null ? null : Land(step.worldPosition, 2).Find(h => h != step);
+			}
 			Player ai = Global.players[1];
 			Assert.Equal(Unknown, Global.userPlayer.GetDiplomacy(ai));
-			HexPoint start = Global.userPlayer.units[0].position;
-			HexData step = Land(start, 1)[0];
-			World.PlaceUnit(UnitTypeEnum.Warrior, Land(step.worldPosition, 2).Find(h => h != step).worldPosition, ai);
+			World.PlaceUnit(UnitTypeEnum.Warrior, post.worldPosition, ai);
 
 			// The settler (selected at the start) walks one hex: the AI warrior is in sight when it arrives.
 			TestGame.Ok("click Move");
@@ -175,10 +180,17 @@ namespace Game.Tests
 		public void EnteringForeignLandDeclaresWarWhichEndsTradeAndBringsAllies()
 		{
 			// An AI city 2 hexes from the settler, trading with a city of the user, and a third player allied to the user.
-			TestGame.NewGame("call UIMainMenu.SetNumAI 2");
+			// Some random maps leave the settler no free land 2 hexes away: a new game is started then.
+			HexData site = null;
+			for (int tries = 0; site == null && tries < 10; tries++)
+			{
+				TestGame.NewGame("call UIMainMenu.SetNumAI 2");
+				HexPoint at = Global.userPlayer.units[0].position;
+				site = Land(at, 2).Find(h => h.worldPosition.DistanceTo(at) == 2);
+			}
 			Player user = Global.userPlayer, ai = Global.players[1], ally = Global.players[2];
 			HexPoint start = user.units[0].position;
-			City aiCity = Found(Land(start, 2).Find(h => h.worldPosition.DistanceTo(start) == 2), ai);
+			City aiCity = Found(site, ai);
 			City home = Found(Enumerable.Cast<HexData>(World._hexes).First(h => Fertile(h) && h.units.Count == 0 && h.worldPosition.DistanceTo(start) > 5), user);
 			user.SetDiplomacy(ai, Friend);
 			user.SetDiplomacy(ally, Ally);

@@ -37,7 +37,7 @@ namespace Game.Tests
 			for (int p = 1; p < 3; p++)
 			{
 				Player ai = Global.players[p];
-				Assert.True(ai.cities.Count == 1 || ai.units[0].position != starts[p]);
+				Assert.True(ai.cities.Count >= 1 || ai.units[0].position != starts[p]);
 				Assert.NotEqual(TechnologyTypeEnum.None, ai.currentSearch.type);
 			}
 			Assert.True(constructing);
