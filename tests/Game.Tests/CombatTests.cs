@@ -21,14 +21,15 @@ namespace Game.Tests
 		static Player Me => Global.userPlayer;
 		static Player Enemy => Global.players[1];
 
-		/// <summary>Starts a game; two empty hexes of plain or grassland (no defense bonus) at that distance.</summary>
+		/// <summary>Starts a game; two empty hexes of plain or grassland (no defense bonus) at that distance, away from other units.</summary>
 		static HexData[] Start(int distance)
 		{
 			TestGame.NewGame("call UIMainMenu.SetNumAI 1");
 			Func<HexData, bool> open = h => (h.biome == BiomeEnum.Plain || h.biome == BiomeEnum.Grassland) && h.units.Count == 0 && h.territory == null;
 			foreach (HexData from in World._hexes)
 			{
-				HexData to = from != null && open(from) ? World.GetHexDataInRadius(from.worldPosition, distance)
+				// No other unit within two hexes, so only the placed enemy is a target.
+				HexData to = from != null && open(from) && World.GetHexDataInRadius(from.worldPosition, 2).All(h => h.units.Count == 0) ? World.GetHexDataInRadius(from.worldPosition, distance)
 					.FirstOrDefault(h => open(h) && h.worldPosition.DistanceTo(from.worldPosition) == distance) : null;
 				if (to != null)
 					return new[] { from, to };
