@@ -34,6 +34,17 @@ namespace UnityPlayer
 		};
 
 		/// <summary>
+		/// The Custom climate's biome sliders: each starts at the Normal climate's share, ranges from 5 (so the setters' -5 to 4
+		/// jitter never goes below 0) to 100, and calls its setter when moved, as wired in the inspector.
+		/// </summary>
+		static readonly Dictionary<string, (int share, string setter)> biomeSliders = new Dictionary<string, (int, string)>
+		{
+			{ "sliderPlain", (20, "SetPlainPercent") }, { "sliderGrass", (10, "SetGrassPercent") }, { "sliderForest", (20, "SetForestPercent") },
+			{ "sliderJungle", (10, "SetJunglePercent") }, { "sliderDesert", (10, "SetDesertPercent") }, { "sliderTundra", (10, "SetTundraParcent") },
+			{ "sliderLake", (5, "SetLakePercent") }, { "sliderMarsh", (5, "SetMarshPercent") }
+		};
+
+		/// <summary>
 		/// The menu object (UIMainMenu with the BoxitClient and TranslationManager it uses), the sound manager, a camera, the input box,
 		/// and the canvas: the panels (the main one shown), the menu's texts (ChangeUILanguage translates the canvas' texts)
 		/// and the colour toggles, whose change calls SetPlayerColor, which tells them apart by name.
@@ -57,6 +68,16 @@ namespace UnityPlayer
 					slider.maxValue = range.y;
 					f.SetValue(mainMenu, f.FieldType == typeof(Slider) ? slider : (object)slider.gameObject);
 				}
+				else if (biomeSliders.TryGetValue(f.Name, out (int share, string setter) biome))
+				{
+					Slider slider = Child(ui, f.Name, typeof(Slider)).GetComponent<Slider>();
+					slider.maxValue = 100;
+					slider.minValue = 5;
+					slider.value = biome.share;
+					MethodInfo setter = typeof(UIMainMenu).GetMethod(biome.setter);
+					slider.onValueChanged.AddListener(v => setter.Invoke(mainMenu, new object[] { v }));
+					f.SetValue(mainMenu, slider);
+				}
 				else if (f.FieldType == typeof(GameObject) && f.Name.StartsWith("pan"))
 				{
 					GameObject panel = Child(ui, f.Name, typeof(RectTransform));
@@ -71,6 +92,17 @@ namespace UnityPlayer
 				toggle.group = colours;
 				toggle.onValueChanged.AddListener(on => mainMenu.SetPlayerColor(toggle));
 			}
+			// The settings panel's flags, one per language of Translations/World.txt, each switching to its language.
+			foreach (string language in new[] { "en", "fr" })
+			{
+				GameObject flag = Child(mainMenu.panSettings, "Flag" + language.ToUpperInvariant(), typeof(Button));
+				UILanguageHelper helper = flag.AddComponent<UILanguageHelper>();
+				helper.language = language;
+				helper.mainMenu = mainMenu;
+				flag.GetComponent<Button>().onClick.AddListener(helper.ChangeLanguage);
+			}
+			mainMenu.messageBoxHelper = MessageBox(ui);
+			mainMenu.uiMessageBoxObject = mainMenu.messageBoxHelper.gameObject;
 		}
 
 		/// <summary>HexWorld with its TranslationManager, "WorldCamera" above the map looking down, and the objects whose children the code finds by name or whose buttons the inspector wires: the unit action panel, the tooltip prefab and the input box.</summary>
@@ -124,11 +156,17 @@ namespace UnityPlayer
 			hexWorld.hexZoneObject = new GameObject("HexZone", typeof(RageSpline), typeof(HexZoneHelper));
 			hexWorld.hexZoneHelper = hexWorld.hexZoneObject.GetComponent<HexZoneHelper>();
 			hexWorld.inCityUIObject = CityScreen();
-			// The windows the inspector holds hidden, each the object of its helper: diplomacy, players, commercial board, trade.
+			// The windows the inspector holds hidden, each the object of its helper: diplomacy, players, commercial board, trade, improvements;
+			// the message box; the city prefab.
 			hexWorld.diplomacyObject = Panel(typeof(UIDiplomacyHelper));
 			hexWorld.playersObject = Panel(typeof(UIPlayersHelper));
 			hexWorld.commercialObject = Panel(typeof(UICommBoardHelper));
-			Panel(typeof(UITradeHelper));
+			hexWorld.uiTradeObject = Panel(typeof(UITradeHelper));
+			hexWorld.uiImprovementObject = Panel(typeof(UIImprovementHelper));
+			hexWorld.uiImprovementHelper = hexWorld.uiImprovementObject.GetComponent<UIImprovementHelper>();
+			hexWorld.messageBoxHelper = MessageBox(world);
+			hexWorld.messageBoxObject = hexWorld.messageBoxHelper.gameObject;
+			hexWorld.city = CityPrefab();
 			// The map's hidden windows: notifications, troops, cities, debug; the resource overlay; the minimap.
 			hexWorld.notificationObject = Panel(typeof(UINotificationHelper));
 			hexWorld.troopsObject = Panel(typeof(UITroopsHelper));
@@ -215,6 +253,38 @@ namespace UnityPlayer
 			helper.expansionHelper = expansion;
 			screen.SetActive(false);
 			return screen;
+		}
+
+		/// <summary>The hidden message box, which hides itself when its time runs out.</summary>
+		static UIMessageBoxHelper MessageBox(GameObject parent)
+		{
+			GameObject box = Child(parent, "MessageBox", typeof(UIMessageBoxHelper));
+			UIMessageBoxHelper helper = box.GetComponent<UIMessageBoxHelper>();
+			helper.txtMessage = Child(box, "txtMessage", typeof(Text)).GetComponent<Text>();
+			helper.txtMessageShadow = Child(box, "txtMessageShadow", typeof(Text)).GetComponent<Text>();
+			box.SetActive(false);
+			return helper;
+		}
+
+		/// <summary>
+		/// The city prefab, kept under an inactive holder as a prefab stays out of the scene: its label (CityUIHelper, whose parts are
+		/// its children) on the root, where the code gets it, and its territory outline (RageSpline + HexZoneHelper) on a child.
+		/// </summary>
+		static GameObject CityPrefab()
+		{
+			GameObject holder = new GameObject("Prefabs");
+			holder.SetActive(false);
+			GameObject city = Child(holder, "city", typeof(CityUIHelper));
+			CityUIHelper label = city.GetComponent<CityUIHelper>();
+			label.cityInfoObject = Child(city, "CityInfo", typeof(RectTransform));
+			label.txtCityName = Child(label.cityInfoObject, "txtCityName", typeof(Text)).GetComponent<Text>();
+			label.txtCitySize = Child(label.cityInfoObject, "txtCitySize", typeof(Text)).GetComponent<Text>();
+			label.txtDefense = Child(label.cityInfoObject, "txtDefense", typeof(Text)).GetComponent<Text>();
+			label.imgColor = Child(label.cityInfoObject, "imgColor", typeof(Image)).GetComponent<Image>();
+			label.sliderHealth = Child(label.cityInfoObject, "sliderHealth", typeof(Slider)).GetComponent<Slider>();
+			label.btnCity = Child(label.cityInfoObject, "btnCity", typeof(Button)).GetComponent<Button>();
+			Child(city, "Territory", typeof(RageSpline)).AddComponent<HexZoneHelper>();
+			return city;
 		}
 
 		/// <summary>A button child named after a unit action whose click calls HexWorld.UnitAction_NAME when there is one.</summary>

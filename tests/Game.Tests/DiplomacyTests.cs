@@ -143,11 +143,11 @@ namespace Game.Tests
 			// Trade lists the other city; closing the window leaves the caravan.
 			World.SelectUnit(caravan);
 			TestGame.Ok("click Trade");
-			Assert.True(World.uiTradeObject.activeSelf);
+			Assert.Equal("True", Get("UITradeHelper.gameObject.activeSelf"));
 			Assert.Equal("1", Get("UITradeHelper.lstCities.transform.childCount"));
 			Assert.Equal(other.name + " (Alice)", Get("UITradeHelper.lstCities.transform.children.0.gameObject.Text.text"));
 			TestGame.Ok("call HexWorld.HideTradeWindow");
-			Assert.False(World.uiTradeObject.activeSelf);
+			Assert.Equal("False", Get("UITradeHelper.gameObject.activeSelf"));
 			Assert.Contains(caravan, user.units);
 
 			// Choosing the city opens the route for 10 turns: the caravan is used up and each city gets what the other gives.
@@ -155,7 +155,7 @@ namespace Game.Tests
 			TestGame.Ok("click Trade");
 			int homeFood = home.food, homeGold = home.gold;
 			TestGame.Ok("click UITradeHelper.lstCities.transform.children.0.gameObject");
-			Assert.False(World.uiTradeObject.activeSelf);
+			Assert.Equal("False", Get("UITradeHelper.gameObject.activeSelf"));
 			Assert.DoesNotContain(caravan, user.units);
 			CommercialExchange route = Assert.Single(World.allCommExchanges);
 			Assert.Equal(10, route.nbTurns);

@@ -84,6 +84,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void CustomClimateSlidersSetTheSharesOfTheNewWorld()
+		{
+			TestGame.NewGame("call UIMainMenu.SetNumAI 1", "call UIMainMenu.SetClimat 5", "set UIMainMenu.sliderPlain.value 60", "set UIMainMenu.sliderDesert.value 30");
+			Assert.InRange(Global.worldParam.plainPercent, 55, 64);
+			Assert.InRange(Global.worldParam.desertPercent, 25, 34);
+			Assert.InRange(Global.worldParam.marshPercent, 0, 9);
+			Assert.Equal(2, Global.players.Count);
+			Assert.Equal(Global.players.Count, Global.players.Count(p => p.units.Count > 0));
+		}
+
+		[Fact]
 		public void HumanPlayerHasTheChosenCivilizationAbilitiesAndColour()
 		{
 			TestGame.NewGame("call UICivilizationDropDown.lstItems.transform.children.2.gameObject.UICivilizationHelper.Select",
@@ -168,10 +179,7 @@ namespace Game.Tests
 				TestGame.LoadMenu();
 				Assert.Equal("Marchand : +0 or", Get("UIMainMenu.txtMerchantValue.text"));
 				TestGame.Ok("call UIMainMenu.ShowSettingsMenu");
-				TestGame.Ok("add FlagEn UILanguageHelper");
-				TestGame.Ok("set FlagEn/UILanguageHelper.language en");
-				TestGame.Ok("set FlagEn/UILanguageHelper.mainMenu MainMenu");
-				TestGame.Ok("call FlagEn/UILanguageHelper.ChangeLanguage");
+				TestGame.Ok("click FlagEN");
 				Engine.RunFrames(2);
 				Assert.Equal("Merchant: +0 gold", Get("UIMainMenu.txtMerchantValue.text"));
 				Assert.Equal("True", Get("UIMainMenu.panMain.activeSelf"));

@@ -175,6 +175,8 @@ namespace Game.Tests
 			City city = hex.city;
 			Assert.Equal(new[] { city }, Human.cities);
 			Assert.Equal(city.name, city.unityCityObject.GetComponentInChildren<CityUIHelper>().txtCityName.text);
+			// The city stands on its hex; only its outline is turned and moved by SetPoints.
+			Assert.True(Vector3.Distance(World.HexToPixel3(hex.worldPosition.x, hex.worldPosition.y), city.unityCityObject.transform.position) < 0.01f);
 			Assert.All(World.GetHexDataInRadius(hex.worldPosition, 1), h => Assert.Same(city, h.territory));
 			Assert.Contains(city.buildings, b => b.type.type == BuildingTypeEnum.Palace);
 			Assert.True(Human.units.Count == 0 && hex.units.Count == 0);
@@ -185,6 +187,23 @@ namespace Game.Tests
 			TestGame.Ok("call HexWorld.GoOutFromCity");
 			World.SelectUnit(Place(UnitTypeEnum.Settler, hex.neighbors.First(h => h.biome != BiomeEnum.Ocean && h.biome != BiomeEnum.Lake)));
 			Assert.True(Shown("Move") && !Shown("City"));
+		}
+
+		[Fact]
+		public void AMessageHidesAfterItsTimeAndTheNextOneShows()
+		{
+			Start();
+			HexData hex = Human.units[0].unitHexData;
+			World.SelectUnit(Place(UnitTypeEnum.Caravan, hex));
+			Click("Trade");
+			Assert.True(World.messageBoxObject.activeSelf);
+			Assert.Equal("No cities available", World.messageBoxHelper.txtMessage.text);
+			Engine.RunFrames(70);
+			Assert.False(World.messageBoxObject.activeSelf);
+			World.SelectUnit(Place(UnitTypeEnum.Archer, hex));
+			Click("Bombarde");
+			Assert.True(World.messageBoxObject.activeSelf);
+			Assert.Equal("No Target", World.messageBoxHelper.txtMessage.text);
 		}
 
 		[Fact]
@@ -239,6 +258,7 @@ namespace Game.Tests
 			HexData hex = Human.units[0].unitHexData;
 			Unit worker = Place(UnitTypeEnum.Worker, hex);
 			World.SelectUnit(worker);
+			Assert.False(World.uiImprovementObject.activeSelf);
 			Click("Improve");
 			Assert.True(World.uiImprovementObject.activeSelf);
 			Func<UIButtonImprovementHelper[]> offered = () => World.uiImprovementHelper.lstImprovements.transform.Cast<Transform>().Select(t => t.GetComponent<UIButtonImprovementHelper>()).ToArray();
