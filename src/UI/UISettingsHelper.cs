@@ -50,8 +50,8 @@ namespace DalreLor.Shared.UI
 		}
 
 		/// <summary>
-		/// Saves under the typed name, else over the selected local file, then lists the files
-		/// again.
+		/// Saves under the typed name, else over the selected local or DropBox file, then lists the
+		/// files again. A DropBox file is written to the temporary folder and sent to its path.
 		/// </summary>
 		public void SaveGame()
 		{
@@ -66,6 +66,19 @@ namespace DalreLor.Shared.UI
 			{
 				title = Global.savedGameSelected.title;
 				fileName = Global.savedGameSelected.fileName;
+			}
+			else if (Global.savedGameSelected != null && Global.savedGameSelected.filePlace == FilePlaceEnum.DropBox)
+			{
+				SaveGameInfo info = Global.savedGameSelected;
+				string folder = info.path.Substring(0, info.path.LastIndexOf('/'));
+				HexWorld.instance.SaveGame(info.fileName, info.title, FilePlaceEnum.DropBox);
+				dropBoxClient.UploadFile(default(ROOT), info.path, Global.savedGameTempDropBoxFolder + info.fileName, (id, metaData) =>
+					dropBoxClient.GetMetaData(default(ROOT), folder, (listId, folderData) =>
+					{
+						DropBoxFolder_Success(listId, folderData);
+						txtLog.text = Translate("Game saved") + " : " + info.title;
+					}, DropBox_Failure), DropBox_Failure);
+				return;
 			}
 			else
 			{

@@ -120,6 +120,23 @@ namespace Boxit
 		}
 
 		/// <summary>
+		/// Copies the file at localPath to remotePath, whose folder must exist, and answers with what was written.
+		/// </summary>
+		public long UploadFile(ROOT root, string remotePath, string localPath, Action<long, MetaData> success, Action<long, string> failure)
+		{
+			long id = ++_lastRequestId;
+			string local = LocalPath(remotePath);
+			if (!Directory.Exists(System.IO.Path.GetDirectoryName(local)))
+			{
+				_answers.Add(() => failure(id, "Path not found : " + remotePath));
+				return id;
+			}
+			File.Copy(localPath, local, true);
+			_answers.Add(() => success(id, Describe(local)));
+			return id;
+		}
+
+		/// <summary>
 		/// Removes the file or folder at path and answers with what was removed.
 		/// </summary>
 		public long Delete(ROOT root, string path, Action<long, MetaData> success, Action<long, string> failure)

@@ -201,6 +201,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void InGamePanelSavesOverADropBoxFileThatTheMenuLoadsBack()
+		{
+			NewGameWithCity();
+			File.WriteAllLines(Path.Combine(DropBoxFolder("Shared"), "Shared.myciv"), new[] { "Shared", "0.26" });
+			TestGame.EndTurn();
+			int turn = Global.turnNumber;
+			TestGame.Ok("call HexWorld.ShowUISettings");
+			TestGame.Ok("call UISettingsHelper.OpenDropBox");
+			Engine.RunFrames(2);
+			Pick("Shared");
+			Engine.RunFrames(2);
+			Pick("Shared.myciv");
+			TestGame.Ok("call UISettingsHelper.SaveGame");
+			Engine.RunFrames(3);
+			Assert.Equal("Game saved : Shared.myciv", Get("UISettingsHelper.txtLog.text"));
+			Assert.Equal("1", Get("UISettingsHelper.lstSavedGamesObject.transform.childCount"));
+
+			OpenDropBoxSave("Shared", "Shared.myciv");
+			TestGame.Ok("call UIMainMenu.LoadGame");
+			Assert.True(TestGame.RunUntil(InWorld));
+			Assert.Equal(turn, Global.turnNumber);
+		}
+
+		[Fact]
 		public void DropBoxDeleteRemovesTheFileThereAndAFailedDownloadIsShownAndLogged()
 		{
 			TestGame.LoadMenu();
