@@ -271,6 +271,7 @@ namespace DalreLor.Shared.Hex
 		
 		public void ShowUIResources()
 		{
+			LoadAllUIResources();
 			allUIResources.SetActive(true);
 			showUIResources=true;
 		}

@@ -12,6 +12,8 @@ namespace UnityPlayer
 	{
 		static void Main()
 		{
+			// As the Unity editor does, the player runs in the project folder, the one that holds Assets/ (TestCityTerritory reads TestTerritory.txt there).
+			Environment.CurrentDirectory = AppContext.BaseDirectory;
 			SceneTable.Register();
 			SceneManager.LoadScene("MainMenu");
 			Engine.RunFrames(3);

@@ -207,6 +207,9 @@ namespace Game.Tests
 			Assert.False(World.allUIResources.activeSelf);
 			TestGame.Ok("call HexWorld.ShowUIResources");
 			Assert.True(World.allUIResources.activeSelf && World.showUIResources);
+			// The overlay is built from the map: a background quad and an icon quad per resource.
+			int resources = Enumerable.Cast<HexData>(World._hexes).Count(h => h.resourceType != ResourceTypeEnum.None);
+			Assert.Equal(8 * resources, World.allUIResources.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
 			TestGame.Ok("call HexWorld.HideUIResources");
 			Assert.False(World.allUIResources.activeSelf || World.showUIResources);
 		}

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using DalreLor.MyCiv;
 using DalreLor.Shared.UI;
 using UnityEngine;
+using UnityPlayer;
 using Xunit;
 
 namespace Game.Tests
@@ -16,8 +16,8 @@ namespace Game.Tests
 		[Fact]
 		public void CityTerritoryOutlinesTheHexesOfTheFile()
 		{
+			// The hexes of the TestTerritory.txt shipped beside Assets/ (the working folder): 10;10, 11;10 and 10;11.
 			Engine.Reset();
-			File.WriteAllText("TestTerritory.txt", "10;10\n11;10\n10;11\n");
 			GameObject zone = new GameObject("Zone", typeof(RageSpline), typeof(HexZoneHelper));
 			TestCityTerritory territory = new GameObject("Territory").AddComponent<TestCityTerritory>();
 			territory.pts = new List<iVector2D>();
@@ -32,7 +32,6 @@ namespace Game.Tests
 			Vector3 centre = new Vector3((21 + 23 + 22) * w, (32 + 32 + 35) * 10f, 0) / 3f;
 			Vector3 mean = points.Aggregate(Vector3.zero, (s, p) => s + p.position) / points.Count;
 			Assert.True(Vector3.Distance(centre, mean) < 0.01f, mean.ToString());
-			File.Delete("TestTerritory.txt");
 		}
 
 		[Fact]
@@ -51,6 +50,20 @@ namespace Game.Tests
 			Assert.Equal(new Vector2(0.4375f, 0.375f), mesh.uv[6]);
 			Assert.Equal(new Vector2(0.0625f, 0.125f), mesh.uv[0]);
 			Assert.True(Vector3.Distance(new Vector3(1.5f * Mathf.Sqrt(3f) * 20f, 0, 40f), mesh.vertices[6]) < 0.01f);
+		}
+
+		[Fact]
+		public void UnitControllerSetsTheAnimatorFlagsAndIdleClearsAllButDie()
+		{
+			TestGame.LoadMenu();
+			TestGame.Ok("add Unit Animator");
+			TestGame.Ok("add Unit UnitController");
+			Engine.RunFrame();
+			TestGame.Ok("call Unit/UnitController.Move");
+			TestGame.Ok("call Unit/UnitController.Die");
+			Assert.Equal("Count 2: [Move, Die]", Commands.Run("get Unit/Animator.boolsOn"));
+			TestGame.Ok("call Unit/UnitController.Idle");
+			Assert.Equal("Count 1: [Die]", Commands.Run("get Unit/Animator.boolsOn"));
 		}
 
 		[Fact]

@@ -1,4 +1,6 @@
-// Stand-in for Unity's Animator, legacy Animation and AnimationClip: nothing is animated; Animation keeps what plays.
+// Stand-in for Unity's Animator, legacy Animation and AnimationClip: nothing is animated; Animator keeps its bool parameters and Animation what plays.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	/// <summary>An animation asset, known by name.</summary>
@@ -9,6 +11,12 @@ namespace UnityEngine
 	/// <summary>Drives an animation state machine through named parameters.</summary>
 	public class Animator : Behaviour
 	{
+		/// <summary>The names of the ids StringToHash gave.</summary>
+		static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+
+		/// <summary>The bool parameters that are true, by name, as the Animator window shows them ticked.</summary>
+		public readonly List<string> boolsOn = new List<string>();
+
 		/// <summary>The parameter id of a name (its CRC-32).</summary>
 		public static int StringToHash(string name)
 		{
@@ -19,10 +27,20 @@ namespace UnityEngine
 				for (int k = 0; k < 8; k++)
 					crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
 			}
+			lock (names)
+				names[(int)~crc] = name;
 			return (int)~crc;
 		}
 
-		public void SetBool(int id, bool value) { }
+		public void SetBool(int id, bool value)
+		{
+			string name;
+			lock (names)
+				name = names.TryGetValue(id, out string n) ? n : id.ToString();
+			boolsOn.Remove(name);
+			if (value)
+				boolsOn.Add(name);
+		}
 	}
 
 	/// <summary>Legacy animation player: Play runs the named animation until the frame ends, as no clip data is kept.</summary>
