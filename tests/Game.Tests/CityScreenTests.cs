@@ -48,7 +48,8 @@ namespace Game.Tests
 		City SecondCity()
 		{
 			screen.Close();
-			HexData hex = world.GetHexDataInRadius(city.position, 8).First(h => h.biome != BiomeEnum.Ocean && h.biome != BiomeEnum.Lake
+			// The nearest hex a settler may found on: on a small island it may lie beyond the sea.
+			HexData hex = world._hexes.Cast<HexData>().OrderBy(h => h.worldPosition.DistanceTo(city.position)).First(h => h.biome != BiomeEnum.Ocean && h.biome != BiomeEnum.Lake
 				&& h.biome != BiomeEnum.Mountain && Global.userPlayer.SettlerCanBuild(h.worldPosition));
 			world.PlaceUnit(UnitTypeEnum.Settler, hex.worldPosition, Global.userPlayer);
 			Assert.True(world.ClickAt(hex.worldPosition));
