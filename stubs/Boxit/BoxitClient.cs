@@ -78,8 +78,7 @@ namespace Boxit
 			string local = LocalPath(path);
 			if (!File.Exists(local) && !Directory.Exists(local))
 			{
-				_answers.Add(() => failure(id, "Path not found : " + path));
-				return id;
+				return NotFound(id, path, failure);
 			}
 			MetaData meta = Describe(local);
 			if (meta.Is_Dir)
@@ -128,8 +127,7 @@ namespace Boxit
 			string local = LocalPath(remotePath);
 			if (!Directory.Exists(System.IO.Path.GetDirectoryName(local)))
 			{
-				_answers.Add(() => failure(id, "Path not found : " + remotePath));
-				return id;
+				return NotFound(id, remotePath, failure);
 			}
 			File.Copy(localPath, local, true);
 			_answers.Add(() => success(id, Describe(local)));
@@ -145,8 +143,7 @@ namespace Boxit
 			string local = LocalPath(path);
 			if (!File.Exists(local) && !Directory.Exists(local))
 			{
-				_answers.Add(() => failure(id, "Path not found : " + path));
-				return id;
+				return NotFound(id, path, failure);
 			}
 			MetaData meta = Describe(local);
 			if (meta.Is_Dir)
@@ -169,6 +166,13 @@ namespace Boxit
 			{
 				answers[i]();
 			}
+		}
+
+		/// <summary>Answers the request's failure on the next frame: nothing at that path.</summary>
+		private long NotFound(long id, string path, Action<long, string> failure)
+		{
+			_answers.Add(() => failure(id, "Path not found : " + path));
+			return id;
 		}
 
 		private string LocalPath(string path)

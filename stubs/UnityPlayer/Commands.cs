@@ -77,12 +77,8 @@ namespace UnityPlayer
 						Type type = FindType(args[2]);
 						if (type == null || !typeof(Component).IsAssignableFrom(type))
 							return "error: no component type " + args[2];
-						// As Add Component in the editor: onto the object of that name (a new one if none), the serializer's defaults in place before Awake.
-						GameObject owner = FindObject(args[1]) ?? new GameObject(args[1]);
-						bool active = owner.activeSelf;
-						owner.SetActive(false);
-						Defaults(owner.AddComponent(type));
-						owner.SetActive(active);
+						// As Add Component in the editor: onto the object of that name (a new one if none).
+						Engine.AddComponentInEditor(FindObject(args[1]) ?? new GameObject(args[1]), type);
 						return "ok";
 					case "quit":
 						return "bye";
@@ -98,21 +94,6 @@ namespace UnityPlayer
 				string[] frames = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).ToArray();
 				string at = frames.FirstOrDefault(l => l.Contains("/src/")) ?? frames.FirstOrDefault(l => !l.StartsWith("at System."));
 				return "error: " + e.GetType().Name + ": " + e.Message + (at != null ? " " + at : "");
-			}
-		}
-
-		/// <summary>What the editor's serializer gives a new component: empty lists and arrays, new [Serializable] data; references stay None.</summary>
-		static void Defaults(Component c)
-		{
-			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-			{
-				Type t = f.FieldType;
-				if (f.GetValue(c) != null || f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || typeof(UnityEngine.Object).IsAssignableFrom(t))
-					continue;
-				if (t.IsArray)
-					f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
-				else if ((t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || (t.IsClass && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false)))
-					f.SetValue(c, Activator.CreateInstance(t, true));
 			}
 		}
 

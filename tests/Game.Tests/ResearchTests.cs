@@ -16,19 +16,6 @@ namespace Game.Tests
 	/// </summary>
 	public class ResearchTests
 	{
-		/// <summary>Ends the turn as the button does; a computer player's proposal holds the turn until its window closes.</summary>
-		static void EndTurn()
-		{
-			int turn = Global.turnNumber;
-			TestGame.Ok("call HexWorld.DoEndOfTurn");
-			Assert.True(TestGame.RunUntil(() =>
-			{
-				if (HexWorld.instance.diplomacyObject.activeSelf)
-					HexWorld.instance.HideDiplomacy();
-				return Global.turnNumber > turn;
-			}, 200000));
-		}
-
 		static List<TechnologyTypeEnum> Available(Player player)
 		{
 			return player.GetAvailableSearches().ConvertAll(t => t.type);
@@ -53,13 +40,13 @@ namespace Game.Tests
 			Assert.Equal("False", Commands.Run("get HexWorld.technologyUIObject.activeSelf"));
 			Assert.Equal("Pottery (18 turns)", Commands.Run("get HexWorld.txtSearch.text"));
 
-			EndTurn();
+			TestGame.EndTurn();
 			Assert.Equal(2, player.searchPoint);
 			Assert.Equal("Pottery (17 turns)", Commands.Run("get HexWorld.txtSearch.text"));
 
 			// The last points: Pottery is earned with the surplus kept, and the screen opens on what it leads to.
 			player.searchPoint = 34;
-			EndTurn();
+			TestGame.EndTurn();
 			Assert.Equal(1, player.searchPoint);
 			Assert.Contains(player.technologies, t => t.type == Pottery);
 			Assert.Equal("True", Commands.Run("get HexWorld.technologyUIObject.activeSelf"));
@@ -69,7 +56,7 @@ namespace Game.Tests
 
 			// Writing reaches the next age; the city screen lists the Granary and the Library.
 			player.searchPoint = 59;
-			EndTurn();
+			TestGame.EndTurn();
 			Assert.Equal(CivilizationAgeEnum.Classical, player.civilizationAge.age);
 			TestGame.Ok("call HexWorld.CloseTechnologyUI");
 			TestGame.Ok("call HexWorld.SelectCity city(Clone)");
@@ -117,7 +104,7 @@ namespace Game.Tests
 
 			// Without a chosen research the end of turn adds no points.
 			Global.userPlayer.searchPointPerTurn = 5;
-			EndTurn();
+			TestGame.EndTurn();
 			Assert.Equal(0, Global.userPlayer.searchPoint);
 		}
 	}

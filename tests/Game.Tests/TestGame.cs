@@ -42,12 +42,17 @@ namespace Game.Tests
 
 		/// <summary>
 		/// Ends the turn as the button does and runs frames until it is over (each AI player's turn lasts at least
-		/// 100 ms of real time, so the number of frames varies).
+		/// 100 ms of real time, so the number of frames varies); a computer player's proposal holds the turn until its window closes.
 		/// </summary>
 		public static void EndTurn()
 		{
 			Ok("call HexWorld.DoEndOfTurn");
-			Assert.True(RunUntil(() => HexWorld.instance == null || !HexWorld.instance.isEndOfTurn));
+			Assert.True(RunUntil(() =>
+			{
+				if (HexWorld.instance != null && HexWorld.instance.diplomacyObject.activeSelf)
+					HexWorld.instance.HideDiplomacy();
+				return HexWorld.instance == null || !HexWorld.instance.isEndOfTurn;
+			}));
 		}
 
 		/// <summary>Runs a player command and checks that it answered "ok".</summary>

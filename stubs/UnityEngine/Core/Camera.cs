@@ -45,13 +45,13 @@ namespace UnityEngine
 		{
 			float aspect = Screen.width / (float)Screen.height;
 			float x = (position.x / Screen.width * 2 - 1) * TanHalf * aspect, y = (position.y / Screen.height * 2 - 1) * TanHalf;
-			return new Ray(transform.position, Transform.Rotate(transform.rotation, new Vector3(x, y, 1)));
+			return new Ray(transform.position, transform.rotation * new Vector3(x, y, 1));
 		}
 
 		/// <summary>The pixel a world point falls on; z is its depth in front of the camera.</summary>
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
-			Vector3 l = Transform.Rotate(Transform.Inverse(transform.rotation), position - transform.position);
+			Vector3 l = Transform.Inverse(transform.rotation) * (position - transform.position);
 			float aspect = Screen.width / (float)Screen.height;
 			float x = l.z == 0 ? 0 : l.x / (l.z * TanHalf * aspect), y = l.z == 0 ? 0 : l.y / (l.z * TanHalf);
 			return new Vector3((x + 1) / 2 * Screen.width, (y + 1) / 2 * Screen.height, l.z);

@@ -34,6 +34,17 @@ namespace UnityEngine
 			scenes[name] = build;
 		}
 
+		/// <summary>Adds a component as the editor's Add Component does: the serializer's defaults (references None) are in place before it awakes.</summary>
+		public static Component AddComponentInEditor(GameObject go, Type type)
+		{
+			bool active = go.activeSelf;
+			go.SetActive(false);
+			Component c = go.AddComponent(type);
+			SerializedFields.EditorDefaults(c);
+			go.SetActive(active);
+			return c;
+		}
+
 		/// <summary>Destroys every object and clears scene, time and input state.</summary>
 		public static void Reset()
 		{

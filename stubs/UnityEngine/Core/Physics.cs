@@ -41,13 +41,10 @@ namespace UnityEngine
 	{
 		public Vector3 velocity { get; set; }
 
-		public bool useGravity { get; } = true;
-
 		/// <summary>One frame of motion.</summary>
 		internal void Step(float dt)
 		{
-			if (useGravity)
-				velocity = velocity + Physics.gravity * dt;
+			velocity = velocity + Physics.gravity * dt;
 			transform.position = transform.position + velocity * dt;
 		}
 	}

@@ -21,6 +21,8 @@ namespace UnityEngine
 		static Dictionary<Type, Component> shared = new Dictionary<Type, Component>();
 		static Queue<Component> pending = new Queue<Component>();
 		static HashSet<object> visited = new HashSet<object>(ReferenceEqualityComparer.Instance);
+		/// <summary>True while a component added by hand gets the editor's defaults: references stay None.</summary>
+		static bool editor;
 
 		/// <summary>Fills every component of a freshly built scene; json maps component type names to field values.</summary>
 		internal static void FillScene(List<Component> components, string json)
@@ -39,6 +41,20 @@ namespace UnityEngine
 				JsonElement values = default;
 				bool has = doc != null && doc.RootElement.TryGetProperty(key, out values) && used.Add(key);
 				Fill(c, has ? values : (JsonElement?)null, 0);
+			}
+		}
+
+		/// <summary>What the editor's serializer gives a component added by hand: empty lists and arrays, new [Serializable] data; references stay None.</summary>
+		internal static void EditorDefaults(Component c)
+		{
+			editor = true;
+			try
+			{
+				Fill(c, null, 0);
+			}
+			finally
+			{
+				editor = false;
 			}
 		}
 
@@ -149,6 +165,8 @@ namespace UnityEngine
 		{
 			if (v == null)
 			{
+				if (editor && typeof(Object).IsAssignableFrom(t))
+					return null;
 				if (typeof(Component).IsAssignableFrom(t))
 					return FindComponent(t, name);
 				if (t == typeof(GameObject))

@@ -30,7 +30,7 @@ namespace UnityEngine
 		public Quaternion localRotation
 		{
 			get { return _localRotation; }
-			set { _localRotation = Normalize(value); }
+			set { _localRotation = value.Normalized(); }
 		}
 
 		/// <summary>Position in world space.</summary>
@@ -43,8 +43,8 @@ namespace UnityEngine
 		/// <summary>Rotation in world space.</summary>
 		public Quaternion rotation
 		{
-			get { return _parent == null ? _localRotation : Mul(_parent.rotation, _localRotation); }
-			set { localRotation = _parent == null ? value : Mul(Inverse(_parent.rotation), Normalize(value)); }
+			get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+			set { localRotation = _parent == null ? value : Inverse(_parent.rotation) * value.Normalized(); }
 		}
 
 		/// <summary>The parent; setting it keeps the world position.</summary>
@@ -131,14 +131,14 @@ namespace UnityEngine
 		/// <summary>A local vector in world space (scale and rotation, no translation).</summary>
 		public Vector3 TransformVector(Vector3 v)
 		{
-			Vector3 w = Rotate(_localRotation, Mul(localScale, v));
+			Vector3 w = _localRotation * Mul(localScale, v);
 			return _parent == null ? w : _parent.TransformVector(w);
 		}
 
 		/// <summary>A local point in world space.</summary>
 		public Vector3 TransformPoint(Vector3 p)
 		{
-			Vector3 w = Rotate(_localRotation, Mul(localScale, p)) + localPosition;
+			Vector3 w = _localRotation * Mul(localScale, p) + localPosition;
 			return _parent == null ? w : _parent.TransformPoint(w);
 		}
 
@@ -146,7 +146,7 @@ namespace UnityEngine
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 q = _parent == null ? p : _parent.InverseTransformPoint(p);
-			return Div(Rotate(Inverse(_localRotation), q - localPosition), localScale);
+			return Div(Inverse(_localRotation) * (q - localPosition), localScale);
 		}
 
 		/// <summary>The matrix from local to world space.</summary>
@@ -183,28 +183,10 @@ namespace UnityEngine
 			destroyed = true;
 		}
 
-		internal static Quaternion Normalize(Quaternion q)
-		{
-			float n = (float)System.Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
-			return n < 1e-6f ? new Quaternion(0, 0, 0, 1) : new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
-		}
-
-		internal static Quaternion Mul(Quaternion a, Quaternion b)
-		{
-			return new Quaternion(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x, a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-		}
-
+		/// <summary>The inverse of a unit quaternion: its conjugate.</summary>
 		internal static Quaternion Inverse(Quaternion q)
 		{
 			return new Quaternion(-q.x, -q.y, -q.z, q.w);
-		}
-
-		/// <summary>Rotates v by the unit quaternion q.</summary>
-		internal static Vector3 Rotate(Quaternion q, Vector3 v)
-		{
-			float tx = 2 * (q.y * v.z - q.z * v.y), ty = 2 * (q.z * v.x - q.x * v.z), tz = 2 * (q.x * v.y - q.y * v.x);
-			return new Vector3(v.x + q.w * tx + q.y * tz - q.z * ty, v.y + q.w * ty + q.z * tx - q.x * tz, v.z + q.w * tz + q.x * ty - q.y * tx);
 		}
 
 		static Vector3 Mul(Vector3 a, Vector3 b)

@@ -77,7 +77,7 @@ namespace UnityEngine
 			return q.Normalized();
 		}
 
-		Quaternion Normalized()
+		internal Quaternion Normalized()
 		{
 			float n = (float)Math.Sqrt(x * x + y * y + z * z + w * w);
 			return n < 1e-12f ? identity : new Quaternion(x / n, y / n, z / n, w / n);
