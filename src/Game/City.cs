@@ -590,17 +590,25 @@ namespace DalreLor.Shared.Game
 			{
 				return false;
 			}
-			best.territory = this;
-			ownedTerrains.Add(best);
+			AddTerrain(best);
+			return true;
+		}
+
+		/// <summary>
+		/// Adds the tile to the territory and redraws the city's borders and, for the user, the big map.
+		/// </summary>
+		public void AddTerrain(HexData hex)
+		{
+			hex.territory = this;
+			ownedTerrains.Add(hex);
 			if (unityCityObject != null)
 			{
 				HexWorld.instance.UpdateCityBorders(this);
 			}
 			if (owner == Global.userPlayer)
 			{
-				HexWorld.instance.miniMapHelper.UpdateBigMap(best);
+				HexWorld.instance.miniMapHelper.UpdateBigMap(hex);
 			}
-			return true;
 		}
 	}
 }

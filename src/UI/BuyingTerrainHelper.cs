@@ -41,16 +41,13 @@ namespace DalreLor.Shared.UI
                 return;
             }
             city.owner.gold -= cost;
-            terrain.territory = city;
-            city.ownedTerrains.Add(terrain);
+            city.AddTerrain(terrain);
             // An automatic manage mode re-picks the worked tiles with the new one, as when a tile
             // gets an improvement.
             if (city.manage != CityManageEnum.Custom)
             {
                 city.SetManage(city.manage);
             }
-            hexWorld.UpdateCityBorders(city);
-            hexWorld.miniMapHelper.UpdateBigMap(terrain);
             hexWorld.UpdateResources();
             hexWorld._inCityUIHelper.RefreshWorkingTerrains();
         }

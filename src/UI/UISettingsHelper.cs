@@ -71,8 +71,8 @@ namespace DalreLor.Shared.UI
             {
                 SaveGameInfo info = Global.savedGameSelected;
                 string folder = info.path.Substring(0, info.path.LastIndexOf('/'));
-                HexWorld.instance.SaveGame(info.fileName, info.title, FilePlaceEnum.DropBox);
-                dropBoxClient.UploadFile(default(ROOT), info.path, Global.savedGameTempDropBoxFolder + info.fileName, (id, metaData) =>
+                string written = HexWorld.instance.SaveGame(info.fileName, info.title, FilePlaceEnum.DropBox);
+                dropBoxClient.UploadFile(default(ROOT), info.path, written, (id, metaData) =>
                     dropBoxClient.GetMetaData(default(ROOT), folder, (listId, folderData) =>
                     {
                         DropBoxFolder_Success(listId, folderData);

@@ -27,16 +27,13 @@ namespace UnityEngine
 				for (int k = 0; k < 8; k++)
 					crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
 			}
-			lock (names)
-				names[(int)~crc] = name;
+			names[(int)~crc] = name;
 			return (int)~crc;
 		}
 
 		public void SetBool(int id, bool value)
 		{
-			string name;
-			lock (names)
-				name = names.TryGetValue(id, out string n) ? n : id.ToString();
+			string name = names.TryGetValue(id, out string n) ? n : id.ToString();
 			boolsOn.Remove(name);
 			if (value)
 				boolsOn.Add(name);
