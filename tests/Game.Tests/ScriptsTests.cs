@@ -19,11 +19,11 @@ namespace Game.Tests
 			// The hexes of the TestTerritory.txt shipped beside Assets/ (the working folder): 10;10, 11;10 and 10;11.
 			Engine.Reset();
 			GameObject zone = new GameObject("Zone", typeof(RageSpline), typeof(HexZoneHelper));
-			TestCityTerritory territory = new GameObject("Territory").AddComponent<TestCityTerritory>();
-			territory.pts = new List<iVector2D>();
+			TestCityTerritory territory = (TestCityTerritory)Engine.AddComponentInEditor(new GameObject("Territory"), typeof(TestCityTerritory));
 			territory.helper = zone.GetComponent<HexZoneHelper>();
 			Engine.RunFrame();
 			territory.UpdateTerritory();
+			Assert.Equal(3, territory.pts.Count);
 
 			// Three hexes in a triangle: 12 outer corners (the one they share is inside), around their common corner.
 			List<RageSpline.SplinePoint> points = zone.GetComponent<RageSpline>().points;

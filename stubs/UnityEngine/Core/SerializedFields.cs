@@ -129,7 +129,7 @@ namespace UnityEngine
 
 		static bool IsElement(Type e)
 		{
-			return typeof(Object).IsAssignableFrom(e) || IsDataClass(e) || e.IsPrimitive || e.IsEnum || e == typeof(string) || (e.IsValueType && e.Namespace == "UnityEngine");
+			return typeof(Object).IsAssignableFrom(e) || IsDataClass(e) || e.IsPrimitive || e.IsEnum || e == typeof(string) || (e.IsValueType && (e.Namespace == "UnityEngine" || e.IsDefined(typeof(SerializableAttribute), false)));
 		}
 
 		/// <summary>Fills the target's serialized fields: json values first, then the defaults for those still null.</summary>
