@@ -168,6 +168,11 @@ namespace DalreLor.Shared.Camera
             EasyTouch.On_Pinch -= EasyTouch_On_Pinch;
         }
 
+        void OnDestroy()
+        {
+            ReleaseEasyTouch();
+        }
+
         void EasyTouch_On_Pinch(Gesture gesture)
         {
             touchDelta = gesture.deltaPinch;
