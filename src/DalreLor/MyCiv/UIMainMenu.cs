@@ -165,7 +165,7 @@ namespace DalreLor.MyCiv
 
             dropBoxClient = GetComponent<BoxitClient>();
 
-            UnityEngine.Random.InitState((int)Time.time);
+            UnityEngine.Random.InitState(Environment.TickCount);
 
             txtVersionWorldConfig.text = 
             txtVersionWorldConfig2.text = 
