@@ -73,7 +73,8 @@ namespace DalreLor.Shared.Game
 			decision.point += calc;
 			 
 			decision.distance = fromUnit.position.DistanceTo(toCity.position) ;
-			decision.point /= decision.distance;
+			if (decision.distance > 0)
+				decision.point /= decision.distance;
 			decision.targetPosition = toCity.position;
 			return decision;
 		}
