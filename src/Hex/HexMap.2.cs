@@ -78,6 +78,7 @@ namespace DalreLor.Shared.Hex
 				int centerIndex = 0;
 				int index = -1;
 				nbLoop++;
+				numberCenter = (int) Mathf.Sqrt(centers.Count);
 				for (int i = 0; i < numberCenter; i++)
 				{
 					for (int j = 0; j < numberCenter; j++)
@@ -352,7 +353,7 @@ namespace DalreLor.Shared.Hex
 										gosToDelete.Clear();
 										gosToDelete.Add(go);
 										// The new batch starts with this forest already counted,
-										// so its start vertex is the forest's own count, not 0.
+										// and its start vertex is 0.
 										nbVerticesForest = nbVertices;
 										forestGo = new GameObject("AllForest", typeof (MeshRenderer), typeof (MeshFilter));
 										forestGo.transform.parent = parent.transform;
@@ -360,7 +361,7 @@ namespace DalreLor.Shared.Hex
 										forestMF = forestGo.GetComponent<MeshFilter>();
 
 										curHex.forestjungleObject = forestGo;
-										curHex.forestjungleStartVertex = nbVerticesForest;
+										curHex.forestjungleStartVertex = 0;
 										curHex.forestjungleNbVertices = nbVertices;
 									}
 								}
@@ -429,7 +430,7 @@ namespace DalreLor.Shared.Hex
 										jungleMF = jungleGo.GetComponent<MeshFilter>();
 
 										curHex.forestjungleObject = jungleGo;
-										curHex.forestjungleStartVertex = nbVerticesJungle;
+										curHex.forestjungleStartVertex = 0;
 										curHex.forestjungleNbVertices = nbVertices;
 									}
 								}
@@ -450,9 +451,25 @@ namespace DalreLor.Shared.Hex
 					lstUVs.Clear();
 					lstUV2s.Clear();
 					lstColors.Clear();
+					lstHexes.Clear();
+					for (int k = 0; k < gosToDelete.Count; k++)
+					{
+						Object.DestroyImmediate(gosToDelete[k]);
+					}
+					for (int k = 0; k < gosToDelete2.Count; k++)
+					{
+						Object.DestroyImmediate(gosToDelete2[k]);
+					}
+					for (int k = 0; k < gosToDelete3.Count; k++)
+					{
+						Object.DestroyImmediate(gosToDelete3[k]);
+					}
 					gosToDelete.Clear();
 					gosToDelete2.Clear();
 					gosToDelete3.Clear();
+					nbVerticesForest = 0;
+					nbVerticesJungle = 0;
+					nbVerticesMountain = 0;
 
 					forestMF.mesh = null;
 					jungleMF.mesh = null;
