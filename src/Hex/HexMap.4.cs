@@ -533,6 +533,7 @@ namespace DalreLor.Shared.Hex
                                         Vector3 tmpVertice = vertices[vertexIndexLengthX];
                                         tmpVertice.y = height + _randomMountain.NextFloatRange(-1f, 1f);
                                         vertices[vertexIndexLengthX] = tmpVertice;
+                                        vertexIndexLengthX++;
                                     }
                                     vertexIndex += numVerticesPerLine;
                                     vertexIndexLengthX = vertexIndex + i;
