@@ -183,8 +183,8 @@ namespace DalreLor.Shared.Hex {
               colors.Add(c.colors[2]);
             }
             else {
-              uvs2.Add(uvHalf3);
-              colors.Add(colorHalf3);
+              uvs2.Add(uvHalf2);
+              colors.Add(colorHalf2);
             }
           }
           else if (i <= halfLevelWidth) {
