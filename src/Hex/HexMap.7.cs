@@ -744,7 +744,7 @@ namespace DalreLor.Shared.Hex
 					{
 						hexagon.Add(new Point(xOffset, 0));
 					}
-					else if (r == width - 1)
+					else if (r == height - 1)
 					{
 						hexagon.Add(new Point(xOffset, size));
 					}
