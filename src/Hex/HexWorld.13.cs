@@ -111,9 +111,9 @@ namespace DalreLor.Shared.Hex
                 DoUnitActions();
                 yield return new WaitForEndOfFrame();
 
-                // DoIA runs as a separate coroutine. This one does not wait for it to finish, so
-                // opponents may still be playing across later frames while the steps below run.
-                StartCoroutine(DoIA());
+                // DoIA runs as a separate coroutine. This one waits for it to finish before the
+                // steps below run.
+                yield return StartCoroutine(DoIA());
                 yield return new WaitForEndOfFrame();
                                     
                 // Move points are restored only for the human's units, after their end-of-turn
@@ -907,8 +907,7 @@ namespace DalreLor.Shared.Hex
                         List<HexData> ringLast = new List<HexData>();
 
                         // With a min of 1, the center is left out and neighbors up to radiusMax
-                        // are collected. The loop starting at radiusMin adds rings 2 to radiusMax
-                        // + 1.
+                        // are collected. The loop then adds rings 2 to radiusMax.
                         if (radiusMin == 1)
                         {
                             for (int i = 0; i < 6; i++)
@@ -923,7 +922,7 @@ namespace DalreLor.Shared.Hex
 
 
                             List<HexData> ringNew = new List<HexData>();
-                            for (int iRadius = radiusMin; iRadius <= radiusMax; iRadius++)
+                            for (int iRadius = radiusMin + 1; iRadius <= radiusMax; iRadius++)
                             {
                                 ringNew.Clear();
 
@@ -933,7 +932,7 @@ namespace DalreLor.Shared.Hex
                                     for (int iNeighbor = 0; iNeighbor < 6; iNeighbor++)
                                     {
                                         HexData hexNeibhor = hex.neighbors[iNeighbor];
-                                        if (hexNeibhor != null && !hexes.Contains(hexNeibhor))
+                                        if (hexNeibhor != null && hexNeibhor != hexData && !hexes.Contains(hexNeibhor))
                                         {
                                             ringNew.Add(hexNeibhor);
                                             hexes.Add(hexNeibhor);
@@ -949,9 +948,10 @@ namespace DalreLor.Shared.Hex
                         }
                         else
                         {
-                            // toDelete gathers rings 1 to radiusMin - 1. Only hexes outside it are
-                            // kept afterwards.
+                            // toDelete gathers the center and rings 1 to radiusMin - 1. Only hexes
+                            // outside it are kept afterwards.
                             List<HexData> toDelete = new List<HexData>();
+                            toDelete.Add(hexData);
 
                             for (int i = 0; i < 6; i++)
                             {
@@ -1001,8 +1001,8 @@ namespace DalreLor.Shared.Hex
                                     for (int iNeighbor = 0; iNeighbor < 6; iNeighbor++)
                                     {
                                         HexData hexNeibhor = hex.neighbors[iNeighbor];
-                                        // The center is not in toDelete, but it is only reachable
-                                        // from ring 1, which is skipped here.
+                                        // The center is in toDelete, so it is never added back
+                                        // from ring 1.
                                         if (hexNeibhor != null && !toDelete.Contains(hexNeibhor) && !hexes.Contains(hexNeibhor))
                                         {
                                             ringNew.Add(hexNeibhor);
