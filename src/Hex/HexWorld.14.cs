@@ -473,6 +473,10 @@ namespace DalreLor.Shared.Hex
     {
       CitySize oldCitySize = GetCityFromAge(city.owner.civilizationAge.age, oldSize);
       CitySize newCitySize = GetCityFromAge(city.owner.civilizationAge.age, newSize);
+      if (newCitySize == null)
+      {
+        return;
+      }
 
       if ((oldCitySize != newCitySize) || force)
       {
