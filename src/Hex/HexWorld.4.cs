@@ -595,6 +595,7 @@ namespace DalreLor.Shared.Hex
 				case UnitTypeEnum.Caravan:
 				case UnitTypeEnum.CargoShip:
 					City origin = unit.origin;
+					unit.origin = null;
 					SetUnitOwner(unit, player);
 					unit.origin = origin;
 					break;
