@@ -750,7 +750,7 @@ namespace DalreLor.Shared.Hex
                                 }
                             }
                         }
-                        else if (target.units.Count > 0)
+                        if (target.units.Count > 0)
                         {
                             if (target.units[0].owner != unit.owner)
                             {
