@@ -461,7 +461,7 @@ namespace DalreLor.Shared.Hex
                     }
                 }
                 //add to hex
-                _unitPath[_unitPath.Count - 1].units.Add(unitSelected);
+                unitSelected.unitHexData.units.Add(unitSelected);
             }
             else
             {

@@ -144,6 +144,12 @@ namespace Game.Tests
 			Click("Ok");
 			Assert.True(!World.unitIsMoving && line[0].units.Contains(warrior));
 			Assert.Equal(2 - 2 / 3f - 1 / 10f, warrior.currentMovePoints, 3);
+			// With one point and the road at line[2] gone, it runs out before line[3] and is listed where it stopped.
+			line[2].urbanImprovement = null;
+			warrior.currentMovePoints = 1;
+			Move(warrior, line[3], false);
+			Click("Ok");
+			Assert.True(warrior.unitHexData != line[3] && warrior.unitHexData.units.Contains(warrior) && !line[3].units.Contains(warrior));
 		}
 
 		[Fact]
