@@ -355,6 +355,7 @@ namespace DalreLor.Shared.Hex {
                                                 // The unit is registered on the hex it is standing
                                                 // on, not the hex with the enemy.
                                                 previousHex.units.Add(unitSelectedForAnimation);
+                                                unitSelectedForAnimation.position = previousHex.worldPosition;
                                                 unitSelectedForAnimation.unitHexData = previousHex;
                                                 unitSelectedForAnimation = null;
                                                 unitIsMoving = false;
@@ -370,6 +371,7 @@ namespace DalreLor.Shared.Hex {
                                                 Global.gameState = Global.GameStateEnum.World;
 
                                                 previousHex.units.Add(unitSelectedForAnimation);
+                                                unitSelectedForAnimation.position = previousHex.worldPosition;
                                                 unitSelectedForAnimation.unitHexData = previousHex;
                                                 unitSelectedForAnimation = null;
                                                 unitIsMoving = false;
@@ -393,6 +395,12 @@ namespace DalreLor.Shared.Hex {
                                     // follows bends in the path.
                                     RotateUnit(unitSelectedForAnimation, GetAngleBetweenHex(previousHex, hexData));
                                 }
+                            }
+
+                            // A unit that halted mid-path must also stop its looping movement sound.
+                            if (!unitIsMoving && _currentMoveSound != null) {
+                                soundManager.StopEffect(_currentMoveSound);
+                                _currentMoveSound = null;
                             }
                         }
                     }
@@ -519,6 +527,7 @@ namespace DalreLor.Shared.Hex {
                                             if (unitSelectedForAnimation.transportedInUnit != null) {
                                                 unitSelectedForAnimation.unityMainObject.SetActive(false);
                                             }
+                                            unitSelectedForAnimation.currentMovePoints = 0;
                                             unitSelectedForAnimation.currentAction = UnitActionEnum.Nothing;
                                             unitSelected = null;
                                             unitSelectedForAnimation = null;
