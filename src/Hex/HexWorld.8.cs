@@ -527,6 +527,7 @@ namespace DalreLor.Shared.Hex
 				if(Global.userPlayer.units.Count>0)
 				{
 					int cur=Global.userPlayer.units.IndexOf(unitSelected);
+					if(cur<0) cur=Global.userPlayer.units.Count-1;
 					int i=cur+1;
 					// Clear the selection first, so that finding no idle unit leaves nothing
 					// selected and returns the game to World state.
