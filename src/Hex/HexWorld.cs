@@ -755,11 +755,29 @@ namespace DalreLor.Shared.Hex
                         SetCityOwner(city, p1.player);
                     }
 
-                    // Units received by player 1 are neither revealed nor have their orders
-                    // cleared. This happens even when player 1 is the user.
+                    // Units received by player 1 are revealed and have their orders cleared only
+                    // when player 1 is the user.
                     foreach (var u in p2.units)
                     {
                         SetUnitOwner(u, p1.player);
+
+                        if (p1.player == userPlayer)
+                        {
+                            SetMapVisibility(u.position.x, u.position.y, HexVisibility.Visible, u.distanceVisibility);
+
+                            if (u.currentAction != UnitActionEnum.Improve)
+                            {
+                                u.currentAction = UnitActionEnum.None;
+                                u.targetCity = null;
+                                u.targetPosition = null;
+                                u.targetUnit = null;
+                            }
+
+                            if (miniMapHelper != null)
+                            {
+                                miniMapHelper.UpdateBigMap(u.unitHexData);
+                            }
+                        }
                     }
 
                     // The resource panel is recalculated only when the user took part, because the
