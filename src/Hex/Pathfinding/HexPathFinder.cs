@@ -165,8 +165,8 @@ namespace DalreLor.Shared.Hex.Pathfinding {
       queue.Enqueue(0, new HexPath<HexData>(start));
 
       // Units with an IgnoreTerrainCost ability take this branch, where each land step starts from
-      // a base cost of 1. The other branch prices steps with land_distance() but keeps the same
-      // movement rules.
+      // a base cost of 1. The other branch prices steps with the biome's land cost but keeps the
+      // same movement rules.
       if (unit.type.abilities.Exists(ignoresTerrainCost)) {
 
         double cost = 1;
@@ -322,7 +322,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
         }
       } else {
         // The rules are the same as in the IgnoreTerrainCost branch, except that each land step is
-        // priced by land_distance() instead of starting from 1.
+        // priced by the biome's land cost instead of starting from 1.
         double cost = 1;
         while (!queue.IsEmpty) {
           var path = queue.Dequeue();
@@ -372,8 +372,8 @@ namespace DalreLor.Shared.Hex.Pathfinding {
               }
             } else if (neighbor.territory == null || neighbor.territory.owner == unit.owner || unit.owner.GetDiplomacy(neighbor.territory.owner) == DiplomacyTypeEnum.Ally) {
               if (neighbor.units.Count == 0) {
-                // The step cost starts from the biome cost of this tile through land_distance().
-                cost = land_distance(path.LastStep, neighbor);
+                // The step cost starts from the biome cost of this tile.
+                cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                 if (neighbor.urbanImprovement != null) {
                   switch (neighbor.urbanImprovement.type) {
@@ -387,7 +387,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
               } else if (neighbor != destination) {
                 Player p = neighbor.units[0].owner;
                 if (p == unit.owner || unit.owner.GetDiplomacy(p) == DiplomacyTypeEnum.Ally) {
-                  cost = land_distance(path.LastStep, neighbor);
+                  cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                   if (neighbor.urbanImprovement != null) {
                     switch (neighbor.urbanImprovement.type) {
@@ -400,7 +400,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
                   queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
                 }
               } else {
-                cost = land_distance(path.LastStep, neighbor);
+                cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                 if (neighbor.urbanImprovement != null) {
                   switch (neighbor.urbanImprovement.type) {
@@ -417,7 +417,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
               if (de == DiplomacyTypeEnum.War) {
                 if (neighbor.city == null) {
                   if (neighbor.units.Count == 0) {
-                    cost = land_distance(path.LastStep, neighbor);
+                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                     if (neighbor.urbanImprovement != null) {
                       switch (neighbor.urbanImprovement.type) {
@@ -429,7 +429,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
                     HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                     queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
                   } else if (neighbor == destination || unit.owner.GetDiplomacy(neighbor.units[0].owner) == DiplomacyTypeEnum.Ally) {
-                    cost = land_distance(path.LastStep, neighbor);
+                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                     if (neighbor.urbanImprovement != null) {
                       switch (neighbor.urbanImprovement.type) {
@@ -443,7 +443,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
                   }
                 } else {
                   if (neighbor == destination) {
-                    cost = land_distance(path.LastStep, neighbor);
+                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                     if (neighbor.urbanImprovement != null) {
                       switch (neighbor.urbanImprovement.type) {
@@ -621,7 +621,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
         }
       } else {
         // Same rules as the IgnoreTerrainCost branch above, with land steps priced by
-        // land_distance().
+        // the biome's land cost.
         double cost = 1;
         while (!queue.IsEmpty) {
           var path = queue.Dequeue();
@@ -681,7 +681,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
               }
             } else if (neighbor.territory == null || neighbor.territory.owner == unit.owner || unit.owner.GetDiplomacy(neighbor.territory.owner) == DiplomacyTypeEnum.Ally || neighbor.territory == city) {
               if (neighbor.units.Count == 0) {
-                cost = land_distance(path.LastStep, neighbor);
+                cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                 if (neighbor.urbanImprovement != null) {
                   switch (neighbor.urbanImprovement.type) {
@@ -695,7 +695,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
               } else if (neighbor != destination) {
                 Player p = neighbor.units[0].owner;
                 if (p == unit.owner || unit.owner.GetDiplomacy(p) == DiplomacyTypeEnum.Ally) {
-                  cost = land_distance(path.LastStep, neighbor);
+                  cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                   if (neighbor.urbanImprovement != null) {
                     switch (neighbor.urbanImprovement.type) {
@@ -708,7 +708,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
                   queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
                 }
               } else {
-                cost = land_distance(path.LastStep, neighbor);
+                cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                 if (neighbor.urbanImprovement != null) {
                   switch (neighbor.urbanImprovement.type) {
@@ -725,7 +725,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
               if (de == DiplomacyTypeEnum.War) {
                 if (neighbor.city == null) {
                   if (neighbor.units.Count == 0) {
-                    cost = land_distance(path.LastStep, neighbor);
+                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                     if (neighbor.urbanImprovement != null) {
                       switch (neighbor.urbanImprovement.type) {
@@ -737,7 +737,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
                     HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                     queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
                   } else if (neighbor == destination || unit.owner.GetDiplomacy(neighbor.units[0].owner) == DiplomacyTypeEnum.Ally) {
-                    cost = land_distance(path.LastStep, neighbor);
+                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                     if (neighbor.urbanImprovement != null) {
                       switch (neighbor.urbanImprovement.type) {
@@ -751,7 +751,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
                   }
                 } else {
                   if (neighbor == destination) {
-                    cost = land_distance(path.LastStep, neighbor);
+                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
 
                     if (neighbor.urbanImprovement != null) {
                       switch (neighbor.urbanImprovement.type) {
