@@ -80,6 +80,9 @@ public class UnitController : MonoBehaviour
         {
             return animator.GetComponent<Animation>().isPlaying;
         }
-        return false;
+        if (!animator.isActiveAndEnabled)
+            return false;
+        AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
+        return animator.IsInTransition(0) || info.loop || info.normalizedTime < 1f;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator, legacy Animation and AnimationClip: nothing is animated; Animator keeps its bool parameters and Animation what plays.
+// Stand-in for Unity's Animator, legacy Animation and AnimationClip: nothing is animated; Animator keeps its bool parameters, its states have played through, and Animation knows what plays.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -38,6 +38,25 @@ namespace UnityEngine
 			if (value)
 				boolsOn.Add(name);
 		}
+
+		/// <summary>The current state of a layer: with no clip data, it has played through once and does not loop.</summary>
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo { normalizedTime = 1f };
+		}
+
+		/// <summary>No transition takes time, as no clip data is kept.</summary>
+		public bool IsInTransition(int layerIndex)
+		{
+			return false;
+		}
+	}
+
+	/// <summary>Where a layer's state stands: whether it loops and how many times it has played through.</summary>
+	public struct AnimatorStateInfo
+	{
+		public bool loop;
+		public float normalizedTime;
 	}
 
 	/// <summary>Legacy animation player: Play runs the named animation until the frame ends, as no clip data is kept.</summary>
