@@ -1,4 +1,4 @@
-// Stand-in for the Voronoi diagram library that the map generator uses (HexMap.5.cs, HexMap.7.cs): Voronoi, Edge, LineSegment, Halfedge, Site, Vertex.
+// Stand-in for the Voronoi diagram library that the map generator uses (HexMap.Generate.cs, HexMap.Elevation.cs): Voronoi, Edge, LineSegment, Halfedge, Site, Vertex.
 using System;
 using System.Collections.Generic;
 using DalreLor.Shared.Geom;
