@@ -165,8 +165,8 @@ namespace DalreLor.Shared.Hex.Pathfinding {
       queue.Enqueue(0, new HexPath<HexData>(start));
 
       // Units with an IgnoreTerrainCost ability take this branch, where each land step starts from
-      // a base cost of 1. The other branch prices steps with the biome's land cost but keeps the
-      // same movement rules.
+      // a base cost of 1. The other branch prices steps with land_distance() but keeps the same
+      // movement rules.
       if (unit.type.abilities.Exists(ignoresTerrainCost)) {
 
         double cost = 1;
@@ -322,7 +322,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
         }
       } else {
         // The rules are the same as in the IgnoreTerrainCost branch, except that each land step is
-        // priced by the biome's land cost instead of starting from 1.
+        // priced by land_distance() instead of starting from 1.
         double cost = 1;
         while (!queue.IsEmpty) {
           var path = queue.Dequeue();
@@ -372,42 +372,21 @@ namespace DalreLor.Shared.Hex.Pathfinding {
               }
             } else if (neighbor.territory == null || neighbor.territory.owner == unit.owner || unit.owner.GetDiplomacy(neighbor.territory.owner) == DiplomacyTypeEnum.Ally) {
               if (neighbor.units.Count == 0) {
-                // The step cost starts from the biome cost of this tile.
-                cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                if (neighbor.urbanImprovement != null) {
-                  switch (neighbor.urbanImprovement.type) {
-                    case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                    case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                  }
-                }
+                // The step cost starts from the biome cost of this tile through land_distance().
+                cost = land_distance(path.LastStep, neighbor);
 
                 HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                 queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
               } else if (neighbor != destination) {
                 Player p = neighbor.units[0].owner;
                 if (p == unit.owner || unit.owner.GetDiplomacy(p) == DiplomacyTypeEnum.Ally) {
-                  cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                  if (neighbor.urbanImprovement != null) {
-                    switch (neighbor.urbanImprovement.type) {
-                      case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                      case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                    }
-                  }
+                  cost = land_distance(path.LastStep, neighbor);
 
                   HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                   queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
                 }
               } else {
-                cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                if (neighbor.urbanImprovement != null) {
-                  switch (neighbor.urbanImprovement.type) {
-                    case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                    case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                  }
-                }
+                cost = land_distance(path.LastStep, neighbor);
 
                 HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                 queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
@@ -417,40 +396,19 @@ namespace DalreLor.Shared.Hex.Pathfinding {
               if (de == DiplomacyTypeEnum.War) {
                 if (neighbor.city == null) {
                   if (neighbor.units.Count == 0) {
-                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                    if (neighbor.urbanImprovement != null) {
-                      switch (neighbor.urbanImprovement.type) {
-                        case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                        case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                      }
-                    }
+                    cost = land_distance(path.LastStep, neighbor);
 
                     HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                     queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
                   } else if (neighbor == destination || unit.owner.GetDiplomacy(neighbor.units[0].owner) == DiplomacyTypeEnum.Ally) {
-                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                    if (neighbor.urbanImprovement != null) {
-                      switch (neighbor.urbanImprovement.type) {
-                        case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                        case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                      }
-                    }
+                    cost = land_distance(path.LastStep, neighbor);
 
                     HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                     queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
                   }
                 } else {
                   if (neighbor == destination) {
-                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                    if (neighbor.urbanImprovement != null) {
-                      switch (neighbor.urbanImprovement.type) {
-                        case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                        case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                      }
-                    }
+                    cost = land_distance(path.LastStep, neighbor);
 
                     HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                     queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
@@ -621,7 +579,7 @@ namespace DalreLor.Shared.Hex.Pathfinding {
         }
       } else {
         // Same rules as the IgnoreTerrainCost branch above, with land steps priced by
-        // the biome's land cost.
+        // land_distance().
         double cost = 1;
         while (!queue.IsEmpty) {
           var path = queue.Dequeue();
@@ -681,41 +639,20 @@ namespace DalreLor.Shared.Hex.Pathfinding {
               }
             } else if (neighbor.territory == null || neighbor.territory.owner == unit.owner || unit.owner.GetDiplomacy(neighbor.territory.owner) == DiplomacyTypeEnum.Ally || neighbor.territory == city) {
               if (neighbor.units.Count == 0) {
-                cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                if (neighbor.urbanImprovement != null) {
-                  switch (neighbor.urbanImprovement.type) {
-                    case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                    case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                  }
-                }
+                cost = land_distance(path.LastStep, neighbor);
 
                 HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                 queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
               } else if (neighbor != destination) {
                 Player p = neighbor.units[0].owner;
                 if (p == unit.owner || unit.owner.GetDiplomacy(p) == DiplomacyTypeEnum.Ally) {
-                  cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                  if (neighbor.urbanImprovement != null) {
-                    switch (neighbor.urbanImprovement.type) {
-                      case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                      case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                    }
-                  }
+                  cost = land_distance(path.LastStep, neighbor);
 
                   HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                   queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
                 }
               } else {
-                cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                if (neighbor.urbanImprovement != null) {
-                  switch (neighbor.urbanImprovement.type) {
-                    case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                    case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                  }
-                }
+                cost = land_distance(path.LastStep, neighbor);
 
                 HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                 queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
@@ -725,40 +662,19 @@ namespace DalreLor.Shared.Hex.Pathfinding {
               if (de == DiplomacyTypeEnum.War) {
                 if (neighbor.city == null) {
                   if (neighbor.units.Count == 0) {
-                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                    if (neighbor.urbanImprovement != null) {
-                      switch (neighbor.urbanImprovement.type) {
-                        case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                        case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                      }
-                    }
+                    cost = land_distance(path.LastStep, neighbor);
 
                     HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                     queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
                   } else if (neighbor == destination || unit.owner.GetDiplomacy(neighbor.units[0].owner) == DiplomacyTypeEnum.Ally) {
-                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                    if (neighbor.urbanImprovement != null) {
-                      switch (neighbor.urbanImprovement.type) {
-                        case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                        case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                      }
-                    }
+                    cost = land_distance(path.LastStep, neighbor);
 
                     HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                     queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
                   }
                 } else {
                   if (neighbor == destination) {
-                    cost = HexWorld.instance.GetLandCostFromBiome(neighbor.biome);
-
-                    if (neighbor.urbanImprovement != null) {
-                      switch (neighbor.urbanImprovement.type) {
-                        case UrbanImprovementTypeEnum.Roads: cost /= HexWorld.instance.roadRatio; break;
-                        case UrbanImprovementTypeEnum.Railroads: cost /= HexWorld.instance.railRoadRatio; break;
-                      }
-                    }
+                    cost = land_distance(path.LastStep, neighbor);
 
                     HexPath<HexData> newPath = path.AddStep(neighbor, cost);
                     queue.Enqueue(newPath.TotalCost + estimate(neighbor, destination), newPath);
