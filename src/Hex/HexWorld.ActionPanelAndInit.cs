@@ -781,12 +781,12 @@ namespace DalreLor.Shared.Hex
                     ht.x = (int)xc - 1;
                     ht.y = (int)yc - 1;
                 }
-                // Above the line rising from (0,-_tile_h) the point stays in the cell's own hex.
-                // Where the two tests overlap, this later check wins.
+                // Above the line rising from (0,-_tile_h) the point is in the upper-right
+                // neighbour, in the row above with the same column.
                 if (yg < -_tile_h + xg * _tile_m)
                 {
                     ht.x = (int)xc;
-                    ht.y = (int)yc;
+                    ht.y = (int)yc - 1;
                 }
             }
             else

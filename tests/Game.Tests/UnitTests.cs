@@ -104,6 +104,9 @@ namespace Game.Tests
 			Tap(settler.unitHexData);
 			Assert.Same(worker, World.unitSelected);
 			Assert.True(Shown("Improve") && !Shown("City"));
+			// The lower-left part of an odd-row hex lies in the corner of the cell of the row below, and still maps to its hex.
+			Vector3 odd = World.HexToPixel3(3, 1);
+			Assert.Equal(new HexPoint(3, 1), World.PixelToHex(odd.x - 0.4f * World.hexSize, odd.z + 0.6f * World.hexSize));
 
 			// Nothing gives the worker an order: the next unit without one is the settler, while GoToNextUnit takes any.
 			Click("Nothing");
