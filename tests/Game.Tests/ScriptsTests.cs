@@ -85,6 +85,13 @@ namespace Game.Tests
 			Assert.True(TestGame.RunUntil(() => missile.transform.position.y <= 0, 60));
 			Vector3 landed = missile.transform.position;
 			Assert.True(new Vector2(landed.x - 3, landed.z).magnitude < 0.2f, landed.ToString());
+
+			// The next press takes a new target on the grid around the origin instead of launching again.
+			launcher.targetRange = 2;
+			Input.PressKey(KeyCode.Space);
+			Engine.RunFrame();
+			Assert.Equal(0, target.transform.position.x % 2);
+			Assert.True(missile.transform.position.y <= 0);
 		}
 	}
 }

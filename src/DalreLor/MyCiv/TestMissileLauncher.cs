@@ -64,6 +64,7 @@ namespace DalreLor.MyCiv
             Vector3 local = new Vector3(0f, vertVelocity, horVelocity);
             Vector3 world = transform.TransformVector(local);
             rigidBody.velocity = world;
+            targetReady = false;
         }
 
         void AcquireTarget()
