@@ -3160,7 +3160,7 @@ namespace DalreLor.Shared.Game
 								
 								w.GetFoodProductionGold(out f, out prodHD, out goldHD, out searchHD);
 								
-								if(f > foodHD)
+								if(f < foodHD)
 								{
 									city.workingTerrains.RemoveAt(k);
 									city.workingTerrains.Add(hd);

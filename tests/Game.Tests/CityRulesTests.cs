@@ -123,6 +123,16 @@ namespace Game.Tests
 			Turns(city, 1);
 			Assert.Equal(1, city.size);
 			Assert.Equal(1, player.population);
+
+			// Short of food, the computer player swaps a worked hex only for an owned gold hex with more food.
+			HexData hill = world._hexes[4, 3];
+			hill.biome = BiomeEnum.Hill;
+			hill.terrainImprovement = new TerrainImprovementType() { gold = 1 };
+			player.ChangeCitiesProductionForFood();
+			Assert.Equal(1, city.food);
+			hill.biome = BiomeEnum.Grassland;
+			player.ChangeCitiesProductionForFood();
+			Assert.Equal(2, city.food);
 		}
 
 		[Fact]
