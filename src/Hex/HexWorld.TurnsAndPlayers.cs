@@ -856,8 +856,8 @@ namespace DalreLor.Shared.Hex
             {
                 if (radiusMin > 0)
                 {
-                    // When min equals max, the full disc is returned, center included, not just
-                    // the ring.
+                    // When min equals max, the disc is walked ring by ring and only its last ring
+                    // is kept.
                     if (radiusMin == radiusMax)
                     {
                         hexes.Add(hexData);
@@ -901,6 +901,8 @@ namespace DalreLor.Shared.Hex
                                 ringLast.Add(ringNew[i]);
                             }
                         }
+                        hexes.Clear();
+                        hexes.AddRange(ringLast);
                     }
                     else
                     {
