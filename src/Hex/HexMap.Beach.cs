@@ -183,7 +183,7 @@ namespace DalreLor.Shared.Hex
 								c.vertexIndex = nbVerticesMountain;
 								// A combined mesh is kept below 64000 vertices. A mountain that
 								// would overflow it is dropped, and the tile is downgraded to
-								// plain in both the center and the hex data.
+								// plain in both the center and the hex data, then drawn flat below.
 								if (nbVerticesMountain + mMt.vertexCount < 64000)
 								{
 									nbVerticesMountain += mMt.vertexCount;
@@ -194,6 +194,7 @@ namespace DalreLor.Shared.Hex
 									Object.Destroy(goMt);
 									c.biome = BiomeEnum.Plain;
 									curHex.biome = c.biome;
+									biome = c.biome;
 								}
 							}
 							else if (biome == BiomeEnum.Hill)
@@ -205,7 +206,7 @@ namespace DalreLor.Shared.Hex
 									posTile,
 									world.tessellationLevel, world.hillHeight, c, angleRandom);
 							}
-							else
+							if (biome != BiomeEnum.Mountain && biome != BiomeEnum.Hill)
 							{
 								#region Hex
 								// Flat tiles use seven vertices: six corners plus the tile center.
